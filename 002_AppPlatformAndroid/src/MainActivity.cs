@@ -234,7 +234,7 @@ internal sealed class MainActivity : AppCompatActivity, ViewTreeObserver.IOnGlob
             WebViewEvent @event = new() { Name = "focus" };
             Dependency.Resolve<EventService>().Send(@event);
 
-            Dependency.Resolve<UpdateService>().RunAsync().Track();
+            Dependency.Resolve<UpdateService>().RunAsync(UpdateType.Normal).Track();
         });
     }
 

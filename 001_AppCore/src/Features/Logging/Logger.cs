@@ -77,6 +77,15 @@ public sealed class Logger
         .ConfigureAwait(false);
     }
 
+    /// <summary>
+    /// Logs the message as an error, as if an exception carried it.
+    /// </summary>
+    public async Task ErrorAsync(String message)
+    {
+        await ErrorAsync(new Exception(message))
+            .ConfigureAwait(false);
+    }
+
     public async Task InfoAsync(String eventName, Object? eventData = null)
     {
         await _loggerService.AccessAsync(async accessor =>

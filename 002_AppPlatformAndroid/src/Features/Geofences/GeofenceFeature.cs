@@ -33,8 +33,8 @@ internal sealed class GeofenceFeature(
     /// </summary>
     public async Task StopAsync()
     {
-        await geofencingService.UpdateAsync(geofencesViewModel: null).ConfigureAwait(false);
-        await geolocationService.UpdateAsync(geofencesViewModel: null).ConfigureAwait(false);
+        await geofencingService.UpdateAsync(state: null).ConfigureAwait(false);
+        await geolocationService.UpdateAsync(state: null).ConfigureAwait(false);
     }
     public async Task TickAsync()
     {
@@ -51,8 +51,8 @@ internal sealed class GeofenceFeature(
                     await geolocationService.UpdateAsync(response.Content).ConfigureAwait(false);
                     break;
                 case HttpStatusCode.Unauthorized:
-                    await geofencingService.UpdateAsync(geofencesViewModel: null).ConfigureAwait(false);
-                    await geolocationService.UpdateAsync(geofencesViewModel: null).ConfigureAwait(false);
+                    await geofencingService.UpdateAsync(state: null).ConfigureAwait(false);
+                    await geolocationService.UpdateAsync(state: null).ConfigureAwait(false);
                     await stopProvider.ValidateResponseAsync(response).ConfigureAwait(false);
                     break;
                 default:

@@ -81,7 +81,7 @@ internal sealed class PushToTalkFeature
 			var activity = _instanceProvider.Get<global::Android.App.Activity>() ?? throw new Java.Lang.Exception("Activity is null");
 			// The channel id and display name are inserted into the address as given, without
 			// escaping.
-			var uri = new Uri($"wss://audioserver.example/ws/v1/lannera/{channelId}?name={displayName}");
+			var uri = new Uri(new Uri(Environment.GetEnvironmentVariable("AUDIO_SERVER_URL") is { Length: > 0 } server ? server : "wss://audioserver.example"), $"/ws/v1/lannera/{channelId}?name={displayName}");
 			// A repeated Connect disposes the previous connector first, so only one server
 			// connection and one microphone recorder exist at a time.
 			_connector?.Dispose();

@@ -12,6 +12,8 @@ using App.Platform.Android.Utilities.Web.Handlers;
 
 namespace App.Platform.Android.Utilities.Web;
 
+using Constants = App.Core.Utilities.Web.Constants;
+
 internal sealed class WebModule : Module
 {
     protected override void Load(ContainerBuilder builder)

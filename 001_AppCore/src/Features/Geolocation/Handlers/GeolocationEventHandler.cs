@@ -2,12 +2,17 @@ using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using App.Core.Features.Geolocation.Interfaces;
+using App.Core.Features.HealthChecks;
 using App.Core.Utilities.Events;
 using App.Core.Utilities.Events.Extensions;
 using App.Core.Utilities.Events.Interfaces;
 
 namespace App.Core.Features.Geolocation.Handlers;
 
+/// <summary>
+/// Status tells the page which outcome this is: "success" carries the position, "permissionDenied"
+/// the permission type, the others name what failed.
+/// </summary>
 public sealed class GeolocationResult
 {
     [JsonPropertyName("latitude")]
@@ -15,6 +20,29 @@ public sealed class GeolocationResult
 
     [JsonPropertyName("longitude")]
     public double Longitude { get; set; }
+
+    [JsonPropertyName("permissionType")]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public PermissionType? PermissionType { get; set; }
+
+    [JsonPropertyName("status")]
+    public string Status { get; set; } = string.Empty;
+
+    public static GeolocationResult ContextNull() => new() { Status = "contextNull" };
+
+    public static GeolocationResult IOException() => new() { Status = "ioException" };
+
+    public static GeolocationResult LocationNull() => new() { Status = "locationNull" };
+
+    public static GeolocationResult NullPointerException() => new() { Status = "nullPointerException" };
+
+    public static GeolocationResult PermissionDenied(PermissionType permissionType) => new() { Status = "permissionDenied", PermissionType = permissionType };
+
+    public static GeolocationResult SecurityException() => new() { Status = "securityException" };
+
+    public static GeolocationResult ServiceNull() => new() { Status = "serviceNull" };
+
+    public static GeolocationResult Success(double latitude, double longitude) => new() { Status = "success", Latitude = latitude, Longitude = longitude };
 }
 
 /// <summary>

@@ -27,7 +27,7 @@ public sealed class BiometricsProvider(
     private readonly InstanceProvider _instanceProvider = instanceProvider;
 
     /// <summary>
-    /// Reports NotSupported when neither biometrics nor device credential is usable; otherwise
+    /// Reports Unsupported when neither biometrics nor device credential is usable; otherwise
     /// tries biometrics first when available.
     /// </summary>
     public Task<BiometricsStatus> RequestAsync()
@@ -36,7 +36,7 @@ public sealed class BiometricsProvider(
         var activity = _instanceProvider.Get<Activity>() ?? throw new Java.Lang.Exception();
         var manager = BiometricManager.From(activity);
         if (manager.CanAuthenticate((int)(BiometricManager.Authenticators.BiometricWeak | BiometricManager.Authenticators.DeviceCredential)) != BiometricManager.BiometricSuccess)
-            return Task.FromResult(BiometricsStatus.NotSupported);
+            return Task.FromResult(BiometricsStatus.Unsupported);
         return manager.CanAuthenticate((int)(BiometricManager.Authenticators.BiometricWeak)) != BiometricManager.BiometricSuccess
             ? RequestDeviceCredentials(activity)
             : RequestBiometrics(activity);
@@ -57,7 +57,7 @@ public sealed class BiometricsProvider(
             .SetNegativeButtonText(Language.Get("Cancel"))
             .Build();
         activity.RunOnUiThread(() => prompt.Authenticate(promptInfo));
-        return tcs.Task.ContinueWith(task => task.Result is not BiometricsStatus.Authenticated
+        return tcs.Task.ContinueWith(task => task.Result is not BiometricsStatus.Success
             ? RequestDeviceCredentials(activity)
             : Task.FromResult(task.Result)).Unwrap();
     }

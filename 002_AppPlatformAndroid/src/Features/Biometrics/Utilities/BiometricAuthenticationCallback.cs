@@ -15,14 +15,14 @@ public class BiometricAuthenticationCallback(TaskCompletionSource<Core.Features.
     public override void OnAuthenticationError(
         int errorCode,
         ICharSequence errString) =>
-        tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.NotAuthenticated);
+        tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.Canceled);
 
     /// <summary>
     /// A single unrecognised attempt also ends the wait as not authenticated.
     /// </summary>
     public override void OnAuthenticationFailed() =>
-        tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.NotAuthenticated);
+        tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.Canceled);
 
     public override void OnAuthenticationSucceeded(AndroidBiometricPrompt.AuthenticationResult result) =>
-        tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.Authenticated);
+        tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.Success);
 }

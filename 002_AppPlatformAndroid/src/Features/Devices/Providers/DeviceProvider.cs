@@ -6,7 +6,6 @@ using App.Core.Features.Logging.Providers;
 using App.Core.Utilities.Dependencies.Providers;
 using App.Core.Utilities.Extensions;
 using App.Core.Utilities.Versioning.Interfaces;
-using App.Platform.Android.Features.Devices.Utilities;
 using Firebase.Messaging;
 
 using System;
@@ -68,7 +67,7 @@ internal sealed class DeviceProvider(
             // RunContinuationsAsynchronously keeps the caller's continuation off the Firebase
             // callback thread.
             var tcs = new TaskCompletionSource<string?>(TaskCreationOptions.RunContinuationsAsynchronously);
-            _ = FirebaseMessaging.Instance.GetToken().AsAsync<Java.Lang.String>()
+            FirebaseMessaging.Instance.GetToken().AsAsync<Java.Lang.String>()
                 .ContinueWith(tsk => tcs.TrySetResult(tsk.IsCompletedSuccessfully ? tsk.Result!.ToString() : null))
                 .Track();
             // Waits at most two seconds; on timeout the Firebase task keeps running and its late

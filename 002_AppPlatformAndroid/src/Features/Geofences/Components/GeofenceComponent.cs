@@ -73,7 +73,7 @@ internal sealed class GeofenceComponent : BackgroundComponent
         await _workerChannel.EnqueueAsync(async () =>
         {
             await Dependency.Resolve<GeofenceFeature>().TickAsync().ConfigureAwait(false);
-            await Dependency.Resolve<UpdateService>().RunAsync(UpdateType.HealthCheck).ConfigureAwait(false);
+            await Dependency.Resolve<UpdateService>().RunAsync(UpdateType.Normal).ConfigureAwait(false);
             await CheckSelfAsync().ConfigureAwait(false);
         }).ConfigureAwait(false);
     }

@@ -29,7 +29,7 @@ internal sealed class GeolocationProvider : IGeolocationProvider
         LoggerProvider loggerProvider)
     {
         _cancellationTokenSource = new CancellationTokenSource();
-        // Only the coarse and fine location checks apply here. With neither registered, no
+        // Only the location permission and switch checks apply here. With neither registered, no
         // permission check runs before the location request.
         _healthChecks = FilterRequiredPermissions(healthChecks);
         _instanceProvider = instanceProvider;
@@ -109,8 +109,8 @@ internal sealed class GeolocationProvider : IGeolocationProvider
     private static IEnumerable<IHealthCheck> FilterRequiredPermissions(
         IEnumerable<IHealthCheck> healthChecks)
         => healthChecks.Where(healthCheck => healthCheck.PermissionType is
-            PermissionType.AccessCoarseLocation or
-            PermissionType.AccessFineLocation);
+            PermissionType.LocationBasic or
+            PermissionType.LocationSystem);
 
     private readonly CancellationTokenSource _cancellationTokenSource;
     private readonly IEnumerable<IHealthCheck> _healthChecks;

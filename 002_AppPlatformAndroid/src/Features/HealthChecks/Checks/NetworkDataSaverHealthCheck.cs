@@ -13,7 +13,7 @@ internal sealed class NetworkDataSaverHealthCheck : IHealthCheck
     public NetworkDataSaverHealthCheck(InstanceProvider instanceProvider)
         => _instanceProvider = instanceProvider;
 
-    public PermissionType PermissionType => PermissionType.NetworkDataSaver;
+    public PermissionType PermissionType => PermissionType.NetworkDataSaverCellular;
 
     public async Task<PermissionDataModel> CheckAsync()
         => new()

@@ -150,7 +150,7 @@ internal sealed class FirebaseComponent : FirebaseMessagingService
     public override void OnNewToken(string token)
     {
         Native.TryInvoke(() => Dependency.Resolve<UpdateService>()
-            .RunAsync(UpdateType.Devices).Wait());
+            .RunAsync(UpdateType.Forced).Wait());
     }
 
     #endregion

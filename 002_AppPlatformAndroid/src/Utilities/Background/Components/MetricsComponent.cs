@@ -64,7 +64,7 @@ internal sealed class MetricsComponent : BackgroundComponent
 
             // Send update
             var updateService = Dependency.Resolve<UpdateService>();
-            await updateService.RunAsync(UpdateType.Device).ConfigureAwait(false);
+            await updateService.RunAsync(UpdateType.Normal).ConfigureAwait(false);
             
             // Check self
             await CheckSelfAsync().ConfigureAwait(false);

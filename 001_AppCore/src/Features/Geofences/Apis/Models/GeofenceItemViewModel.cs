@@ -18,4 +18,7 @@ public sealed class GeofenceItemViewModel
 
     [JsonPropertyName("radius")]
     public float Radius { get; set; }
+
+    [JsonPropertyName("remark")]
+    public string Remark { get; set; } = string.Empty;
 }

@@ -7,6 +7,18 @@ namespace Android.Gms.Auth.Api.Phone
 	// Metadata.xml XPath class reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']"
 	[global::Android.Runtime.Register ("com/google/android/gms/auth/api/phone/SmsRetriever", DoNotGenerateAcw=true)]
 	public sealed class SmsRetriever : global::Java.Lang.Object {
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/field[@name='EXTRA_SMS_MESSAGE']"
+		[Register ("EXTRA_SMS_MESSAGE")]
+		public const string ExtraSmsMessage = (string) "com.google.android.gms.auth.api.phone.EXTRA_SMS_MESSAGE";
+
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/field[@name='SEND_PERMISSION']"
+		[Register ("SEND_PERMISSION")]
+		public const string SendPermission = (string) "com.google.android.gms.auth.api.phone.permission.SEND";
+
+		// Metadata.xml XPath field reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/field[@name='SMS_RETRIEVED_ACTION']"
+		[Register ("SMS_RETRIEVED_ACTION")]
+		public const string SmsRetrievedAction = (string) "com.google.android.gms.auth.api.phone.SMS_RETRIEVED";
+
 		/// <summary>
 		/// Static JNI member cache keyed by the Java class name; every handle and method lookup in
 		/// this wrapper goes through it.

@@ -1,0 +1,17 @@
+// Stand-in of the app's backend API: what the app PUTs and PATCHes, kept in memory while the server runs.
+using System.Collections.Concurrent;
+using System.Text.Json;
+
+namespace Server;
+
+public sealed class ServerMemory
+{
+    /// <summary>Device records by registration id (by "user:USERID/MEMBERID" when the record has none).</summary>
+    public ConcurrentDictionary<string, JsonElement> Devices { get; } = new();
+
+    /// <summary>A member's availability at each geofence, by member id and geofence id.</summary>
+    public ConcurrentDictionary<(int MemberId, int GeofenceId), bool> Availability { get; } = new();
+}
+
+/// <summary>One item of a PATCH GroupMembers body.</summary>
+public sealed record AvailabilityPatch(bool Available, int Id, string? Reason);
