@@ -19,7 +19,7 @@ while (Console.ReadLine() is { } line)
             case "":
                 break;
             case var _ when line.StartsWith('{'):
-                Phone.PostMessage(line);
+                _ = Phone.PostMessage(line);
                 break;
             case "back":
                 Phone.Back();
@@ -78,7 +78,7 @@ while (Console.ReadLine() is { } line)
                 break;
         }
     }
-    catch (Exception exception) when (exception is FormatException or IndexOutOfRangeException or InvalidOperationException)
+    catch (Exception exception) when (exception is FormatException or IndexOutOfRangeException or InvalidOperationException or Android.Content.ActivityNotFoundException)
     {
         Device.Print("device", exception.Message);
     }

@@ -97,6 +97,7 @@ public static class ServerApp
         api.MapPatch("/GroupMembers", (HttpContext context, ServerMemory memory, [FromBody] List<AvailabilityPatch> patches) =>
         {
             var memberId = Caller.Of(context).User.MemberId;
+            memory.Patches.Enqueue((memberId, patches));
 
             foreach (var patch in patches)
             {

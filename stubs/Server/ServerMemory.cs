@@ -11,6 +11,9 @@ public sealed class ServerMemory
 
     /// <summary>A member's availability at each geofence, by member id and geofence id.</summary>
     public ConcurrentDictionary<(int MemberId, int GeofenceId), bool> Availability { get; } = new();
+
+    /// <summary>Each PATCH GroupMembers body as it came, in order, with the member id of its sender.</summary>
+    public ConcurrentQueue<(int MemberId, List<AvailabilityPatch> Patches)> Patches { get; } = new();
 }
 
 /// <summary>One item of a PATCH GroupMembers body.</summary>

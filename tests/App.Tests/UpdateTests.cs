@@ -31,6 +31,9 @@ public sealed class UpdateTests
         return (service, log, stop, retry, storage);
     }
 
+    // A job that throws stops the queue: fail instead of waiting for ever.
+    private static Task RunAsync(UpdateService service, UpdateType type) => service.RunAsync(type).WaitAsync(TimeSpan.FromSeconds(30));
+
     private static async Task<LoggerEvent> FinishedAsync(LoggerService log) =>
         (await log.AccessAsync(a => a.ReadReverseAsync(10))).First(e => e.FullName == "UpdateService.Finished");
 
@@ -40,9 +43,9 @@ public sealed class UpdateTests
         using var server = new Server { Answer = key => (200, key == Settings ? """{"app":{"forceBiometrics":true},"modules":[]}""" : "") };
         var (service, log, stop, retry, storage) = Create(server.Url, new { userId = 1, memberId = 2 }, 3);
 
-        await service.RunAsync(UpdateType.Normal);
+        await RunAsync(service, UpdateType.Normal);
         // Unchanged and not forced within ten minutes: skipped.
-        await service.RunAsync(UpdateType.Normal);
+        await RunAsync(service, UpdateType.Normal);
 
         Assert.Equal([Settings, Devices], server.Requests.Order());
         Assert.Equal("Bearer " + storage.Get("token"), server.Authorization);
@@ -57,7 +60,7 @@ public sealed class UpdateTests
     {
         var (service, log, stop, _, _) = Create("http://127.0.0.1:1", new { userId = 1, memberId = 2 }, 0);
 
-        await service.RunAsync(UpdateType.Forced);
+        await RunAsync(service, UpdateType.Forced);
 
         Assert.Equal([(HttpStatusCode)0], stop.Seen);
         Assert.Equal("NoConnect", (await FinishedAsync(log)).Properties["StatusCode"]);
@@ -71,7 +74,7 @@ public sealed class UpdateTests
         using var server = new Server { Answer = _ => (status, "") };
         var (service, _, stop, retry, _) = Create(server.Url, new { userId = 1, memberId = 2 }, 5);
 
-        await service.RunAsync(UpdateType.Forced);
+        await RunAsync(service, UpdateType.Forced);
 
         Assert.Equal([HttpStatusCode.Unauthorized], stop.Seen);
         Assert.Equal(0, retry.Waits);
@@ -87,7 +90,7 @@ public sealed class UpdateTests
         // A plain user sends no device: only the settings are asked.
         var (service, log, _, retry, _) = Create(server.Url, new { userId = 1 }, allowed);
 
-        await service.RunAsync(UpdateType.Forced);
+        await RunAsync(service, UpdateType.Forced);
 
         Assert.Equal(Enumerable.Repeat(Settings, requests), server.Requests);
         Assert.Equal(allowed, retry.Waits);

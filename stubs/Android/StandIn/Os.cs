@@ -83,12 +83,12 @@ internal static class Os
     public static bool CanStartActivity(Intent intent) =>
         intent.ComponentType is { } type ? typeof(Activity).IsAssignableFrom(type) : ResolveActivity(intent) is not null || IsHandledElsewhere(intent);
 
-    /// <summary>The device's other apps: a browser, mail, phone and messages for VIEW; the settings and Play services screens.</summary>
+    /// <summary>The device's other apps: a browser, mail, phone and messages for VIEW (maps for geo: after `set maps on`); the settings and Play services screens.</summary>
     private static bool IsHandledElsewhere(Intent intent)
     {
         var action = intent.Action ?? string.Empty;
         return action == Intent.ActionView
-            ? ViewSchemes.Contains(intent.Data?.Scheme?.ToLowerInvariant())
+            ? ViewSchemes.Contains(intent.Data?.Scheme?.ToLowerInvariant()) || (Device.Is("maps") && string.Equals(intent.Data?.Scheme, "geo", StringComparison.OrdinalIgnoreCase))
             : action.StartsWith("android.settings.", StringComparison.Ordinal) || action.StartsWith("com.google.android.gms.", StringComparison.Ordinal);
     }
 

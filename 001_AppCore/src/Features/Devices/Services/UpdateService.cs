@@ -152,7 +152,8 @@ public sealed class UpdateService
             // Forbidden is rewritten as Unauthorized, so both go down the same stop path.
             if (response.StatusCode is HttpStatusCode.Forbidden)
             {
-                var httpResponseMessage = new HttpResponseMessage(HttpStatusCode.Unauthorized);
+                // Refit takes a response only together with the request it answers.
+                var httpResponseMessage = new HttpResponseMessage(HttpStatusCode.Unauthorized) { RequestMessage = response.RequestMessage };
                 var refitSettings = new RefitSettings();
 
                 response = new ApiResponse<PushDeviceViewModel>(httpResponseMessage, null, refitSettings);

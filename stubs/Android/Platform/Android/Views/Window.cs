@@ -1,7 +1,8 @@
 // Stand-in: Android.Views.Window and the window manager: the activity's window holds its content view
 // and lays it out on the screen (1080 x 2400 pixels, less the soft keyboard's height), then calls the
 // global-layout listeners when a layout was asked for, then the pre-draw listeners; a cancelled draw
-// is tried again while the activity is in front.
+// is tried again while the activity is in front. The first frame drawn (the launch splash screen
+// gives way to the page then) prints `screen: first frame drawn`.
 using Android.App;
 using Android.Graphics;
 using Android.Util;
@@ -15,6 +16,7 @@ public class Window : Java.Lang.Object
     private readonly Activity _activity;
     private bool _scheduled;
     private bool _layoutRequested;
+    private bool _drawn;
     private Timer? _redraw;
 
     internal Window(Activity activity)
@@ -84,7 +86,15 @@ public class Window : Java.Lang.Object
             Layout(ContentView, screen.WidthPixels, screen.HeightPixels - InputMethodManager.KeyboardHeight);
             Observer.DispatchOnGlobalLayout();
         }
-        if (!Observer.DispatchOnPreDraw() && _activity.State == ActivityState.Resumed)
+        if (Observer.DispatchOnPreDraw())
+        {
+            if (!_drawn)
+            {
+                _drawn = true;
+                Device.Print("screen", "first frame drawn");
+            }
+        }
+        else if (_activity.State == ActivityState.Resumed)
         {
             _redraw?.Dispose();
             _redraw = new Timer(_ => ScheduleTraversal(), null, 100, Timeout.Infinite);
