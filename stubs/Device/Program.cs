@@ -78,7 +78,7 @@ while (Console.ReadLine() is { } line)
                 break;
         }
     }
-    catch (Exception exception) when (exception is FormatException or IndexOutOfRangeException or InvalidOperationException or Android.Content.ActivityNotFoundException)
+    catch (Exception exception) when (exception is FormatException or IndexOutOfRangeException or InvalidOperationException or ArgumentException or System.Text.Json.JsonException or Android.Content.ActivityNotFoundException)
     {
         Device.Print("device", exception.Message);
     }

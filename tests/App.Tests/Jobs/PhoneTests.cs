@@ -122,6 +122,7 @@ public sealed class PhoneTests
 
         // No maps app: the maps web address; with one: the geo: URI itself.
         await SendAsync(device, "link geo:52.3791,4.9003?q=Office", "^activity: android.intent.action.VIEW " + Escape("https://maps.google.com/?q=52.3791,4.9003") + "$");
+        await SendAsync(device, "link geo:52.3791,120.5", "^page: loaded geo:52.3791,120.5$"); // a longitude of three digits is no geo link
         device.Send("set maps on");
         await SendAsync(device, "link geo:52.3584,4.8811", "^activity: android.intent.action.VIEW geo:52.3584,4.8811$");
         await SendAsync(device, "link ftp://example.org/f", "^page: loaded ftp://example.org/f$");

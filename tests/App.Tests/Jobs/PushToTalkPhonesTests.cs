@@ -18,6 +18,14 @@ public sealed class PushToTalkPhonesTests
         File.WriteAllBytes(tone, [.. Enumerable.Range(0, 48000).Select(i => (byte)(128 + 90 * Math.Sin(i * 2 * Math.PI / 109)))]);
         await using var anna = DeviceSession.Start(audioServer, microphoneFile: tone);
         await using var bram = DeviceSession.Start(audioServer);
+        // A channel the server lacks: one try every 500 ms, each announced, until the disconnect ends them at once.
+        await bram.WaitAsync("^page: loaded");
+        bram.Send("grant android.permission.RECORD_AUDIO");
+        await bram.RequestAsync("pushToTalk.connectAsync", new { channelId = "", displayName = "Bram" });
+        await Task.Delay(1200);
+        await bram.RequestAsync("pushToTalk.disconnectAsync");
+        await Task.Delay(500);
+        Assert.InRange(bram.Lines.Count(line => line.Contains("onBasicDisconnect'")), 1, 5);
         foreach (var (phone, name) in new[] { (anna, "Anna"), (bram, "Bram") })
         {
             await phone.WaitAsync("^page: loaded");

@@ -44,25 +44,22 @@ public sealed class SensorTests
         await using var device = await StartAsync();
         device.Send($"grant {Fine}");
         device.Send($"grant {Coarse}");
+        device.Send("location 52.3791 4.9003 5"); // at the Office when the geofences are added
         await device.RequestAsync("data.setAsync", new { key = "baseUrl", value = url });
         await device.RequestAsync("token.setAsync", new { token = DeviceSession.Token(1, 11) });
         await device.WaitAsync("^service: GeofenceComponent started$");
 
-        // The component fetches the geofences 10 s after it starts; until then a fix changes nothing.
+        // The component fetches and adds the geofences 10 s after it starts: the Office enters at once.
+        await WaitForAsync(() => !patches.IsEmpty);
+        Assert.Equal(["1:True"], Sent());
         // 500 m north of the Office, 400 m accurate: inside by the location rule, outside as a geofence.
-        for (var i = 0; patches.IsEmpty; i++)
-        {
-            Assert.True(i < 40, "no PATCH after 40 fixes");
-            device.Send("location 52.3836 4.9003 400");
-            await Task.Delay(1000);
-        }
-        device.Send("location 52.3791 4.9003 5"); // the Office: only the geofence enters
-        await WaitForAsync(() => patches.Count == 2);
-        device.Send("location 52.3584 4.8811 5"); // the Depot: both geofences change, and both reports say so
-        await WaitForAsync(() => Sent().Contains("1:False,2:True"));
+        device.Send("location 52.3836 4.9003 400");
+        await WaitForAsync(() => patches.Count == 3);
+        device.Send("location 52.3584 4.8811 5"); // the Depot: only the Depot geofence enters; both change by the rule
+        await WaitForAsync(() => patches.Count == 5);
         await Task.Delay(500);
-        Assert.Equal(["1:True,2:False", "1:True"], Sent()[..2]);
-        Assert.Equal(["1:False", "1:False,2:True", "2:True"], Sent()[2..].Order());
+        Assert.Equal(["1:False", "1:True,2:False"], Sent()[1..3].Order());
+        Assert.Equal(["1:False,2:True", "2:True"], Sent()[3..].Order());
 
         server.Services.GetRequiredService<ServerData>().Tenants[0].Users.RemoveAll(user => user.MemberId == 11); // the server refuses the session now
         device.Send("location 52.3791 4.9003 5");
@@ -122,7 +119,11 @@ public sealed class SensorTests
         device.Send("set biometrics off");
         Post(device, ++id, "biometrics.requestAsync");
         Assert.Equal("2", await AnswerPromptsAsync(device, id, ["pass"], [credential]));
-        device.Send("set screenlock off");
+        device.Send("set biometrics on");
+        device.Send("set screenlock off"); // no device credential: its fallback answers canceled without a prompt
+        Post(device, ++id, "biometrics.requestAsync");
+        Assert.Equal("0", await AnswerPromptsAsync(device, id, ["cancel"], [biometric]));
+        device.Send("set biometrics off");
         var mark = device.Lines.Count;
         Assert.Equal(1, (int)(await device.RequestAsync("biometrics.requestAsync"))!);
         Assert.DoesNotContain(device.Lines.Skip(mark), line => line.StartsWith("prompt:"));

@@ -15,9 +15,9 @@ public static partial class Constants
     public static partial Regex ExternalNavigationRegex();
 
     /// <summary>
-    /// Latitude and longitude allow at most two integer digits each, so a longitude such as 120.5
-    /// does not match.
+    /// Latitude and longitude allow at most two integer digits each, and the longitude ends at a
+    /// word boundary, so a longitude such as 120.5 does not match.
     /// </summary>
-    [GeneratedRegex(@"^(?:geo)\:(?<lat>-?\d{1,2}(?:\.\d*)?),(?<lng>-?\d{1,2}(?:\.\d*)?)", RegexOptions.IgnoreCase | RegexOptions.Compiled)]
+    [GeneratedRegex(@"^(?:geo)\:(?<lat>-?\d{1,2}(?:\.\d*)?),(?<lng>-?\d{1,2}(?:\.\d*)?)\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)]
     public static partial Regex GeoUriRegex();
 }

@@ -1,7 +1,8 @@
 // Stand-in: AndroidX Biometric as the app calls it. Which authenticators can be used follows the device's
 // `biometrics` (enrolled biometrics) and `screenlock` (a device credential) switches; a prompt is the
 // device's prompt (StandIn.Device.PromptAsync) and its answer comes back on the callback's executor:
-// pass -> succeeded, fail -> failed, cancel -> error.
+// pass -> succeeded, fail -> failed, cancel -> error; no prompt, but an error, when none of the allowed
+// authenticators is set up.
 using Android.Content;
 using AndroidX.AppCompat.App;
 using Java.Lang;
@@ -22,11 +23,11 @@ public sealed class BiometricManager : Java.Lang.Object
     public static BiometricManager From(Context context) => new();
 
     /// <summary>Success when one of the asked authenticators is set up on the device.</summary>
-    public int CanAuthenticate(int authenticators) =>
+    public int CanAuthenticate(int authenticators) => IsSetUp(authenticators) ? BiometricSuccess : BiometricErrorNoneEnrolled;
+
+    internal static bool IsSetUp(int authenticators) =>
         ((authenticators & Authenticators.BiometricWeak) != 0 && Device.Is("biometrics"))
-        || ((authenticators & Authenticators.DeviceCredential) != 0 && Device.Is("screenlock"))
-            ? BiometricSuccess
-            : BiometricErrorNoneEnrolled;
+        || ((authenticators & Authenticators.DeviceCredential) != 0 && Device.Is("screenlock"));
 
     public static class Authenticators
     {
@@ -38,7 +39,9 @@ public sealed class BiometricManager : Java.Lang.Object
 public sealed class BiometricPrompt : Java.Lang.Object
 {
     private const int ErrorUserCanceled = 10;
+    private const int ErrorNoBiometrics = 11;
     private const int ErrorNegativeButton = 13;
+    private const int ErrorNoDeviceCredential = 14;
 
     private readonly IExecutor _executor;
     private readonly AuthenticationCallback _callback;
@@ -49,16 +52,27 @@ public sealed class BiometricPrompt : Java.Lang.Object
         _callback = callback;
     }
 
-    /// <summary>Shows the prompt and returns at once; the answer comes later on the executor.</summary>
+    /// <summary>
+    /// Shows the prompt and returns at once; the answer comes later on the executor. With none of the
+    /// allowed authenticators set up, no prompt shows and the error comes instead.
+    /// </summary>
     public void Authenticate(PromptInfo info) => _ = AuthenticateAsync(info);
 
     private async System.Threading.Tasks.Task AuthenticateAsync(PromptInfo info)
     {
-        var answer = await Device.PromptAsync(info.Title, info.Description ?? string.Empty).ConfigureAwait(false);
+        var answer = BiometricManager.IsSetUp(info.AllowedAuthenticators)
+            ? await Device.PromptAsync(info.Title, info.Description ?? string.Empty).ConfigureAwait(false)
+            : null;
         _executor.Execute(new Callback(() =>
         {
             switch (answer)
             {
+                case null when (info.AllowedAuthenticators & BiometricManager.Authenticators.DeviceCredential) != 0:
+                    _callback.OnAuthenticationError(ErrorNoDeviceCredential, new Java.Lang.String("No PIN, pattern or password set."));
+                    break;
+                case null:
+                    _callback.OnAuthenticationError(ErrorNoBiometrics, new Java.Lang.String("No biometrics enrolled."));
+                    break;
                 case "pass":
                     _callback.OnAuthenticationSucceeded(new AuthenticationResult());
                     break;

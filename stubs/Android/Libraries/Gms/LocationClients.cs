@@ -3,7 +3,7 @@
 // from the stand-in device. Registrations are kept here, as Play services keeps them: on each new fix
 // (StandIn.Device.LocationChanged) every location-update registration gets a LocationResult, and every
 // geofence whose inside/outside state changed gets an enter or exit transition, both sent to their
-// pending intents.
+// pending intents. Geofences added while the fix lies inside them get an enter at once.
 using Android.App;
 using Android.Content;
 using Android.Gms.Common.Apis;
@@ -151,20 +151,37 @@ internal static class LocationRegistry
         }
     }
 
-    /// <summary>Adds the geofences; one with a request id already added replaces it. Each starts outside.</summary>
+    /// <summary>
+    /// Adds the geofences; one with a request id already added replaces it. As the request's default
+    /// initial trigger, the fences that the current fix lies inside start inside and get an enter at once.
+    /// </summary>
     public static bool AddGeofences(IEnumerable<IGeofence> geofences, PendingIntent intent, Context context)
     {
+        var fix = Device.Location is { } current ? ToLocation(current) : null;
+        var entered = new List<IGeofence>();
         lock (Lock)
         {
             foreach (var geofence in geofences.Cast<CircularGeofence>())
             {
                 Fences.RemoveAll(fence => fence.Geofence.RequestId == geofence.RequestId);
                 var expiresAt = geofence.ExpirationDuration < 0 ? DateTime.MaxValue : DateTime.UtcNow.AddMilliseconds(geofence.ExpirationDuration);
-                Fences.Add(new Fence(geofence, intent, context, expiresAt));
+                var fence = new Fence(geofence, intent, context, expiresAt) { Inside = fix is not null && IsInside(fix, geofence) };
+                Fences.Add(fence);
+                if (fence.Inside && (geofence.TransitionTypes & Geofence.GeofenceTransitionEnter) != 0)
+                {
+                    entered.Add(geofence);
+                }
             }
+        }
+        if (entered.Count > 0)
+        {
+            intent.Send(context, 0, new Intent().PutExtra(GeofencingExtra, new GeofencingEvent(Geofence.GeofenceTransitionEnter, entered)));
         }
         return true;
     }
+
+    private static bool IsInside(AndroidLocation location, CircularGeofence geofence) =>
+        location.DistanceTo(new AndroidLocation("geofence") { Latitude = geofence.Latitude, Longitude = geofence.Longitude }) <= geofence.Radius;
 
     public static bool RemoveGeofences(PendingIntent intent)
     {
@@ -192,8 +209,7 @@ internal static class LocationRegistry
                 var exited = new List<IGeofence>();
                 foreach (var fence in group)
                 {
-                    var center = new AndroidLocation("geofence") { Latitude = fence.Geofence.Latitude, Longitude = fence.Geofence.Longitude };
-                    var inside = location.DistanceTo(center) <= fence.Geofence.Radius;
+                    var inside = IsInside(location, fence.Geofence);
                     if (inside == fence.Inside)
                     {
                         continue;

@@ -125,7 +125,7 @@ internal sealed class ServerConnector : IDisposable, IEventReceiver, IProcessorA
 
 				// Timeouts and socket failures are published as a disconnect to the web view, then
 				// the loop retries.
-				_eventAdapter.Receive(new BasicDisconnect());
+				Receive(new BasicDisconnect());
 			}
 			catch (WebSocketException)
 			{
@@ -134,7 +134,7 @@ internal sealed class ServerConnector : IDisposable, IEventReceiver, IProcessorA
 					break;
 				}
 
-				_eventAdapter.Receive(new BasicDisconnect());
+				Receive(new BasicDisconnect());
 			}
 			catch (Exception e)
 			{
@@ -167,8 +167,9 @@ internal sealed class ServerConnector : IDisposable, IEventReceiver, IProcessorA
 	{
 		if (disposing && !_isDisposed)
 		{
-			// Cancelling first wakes the reconnect loop's delays before the audio parts are torn
-			// down.
+			// Marked disposed before cancelling, so the woken reconnect loop ends; cancelling
+			// first wakes its delays before the audio parts are torn down.
+			_isDisposed = true;
 			_cts.Cancel();
 
 			_audioRecorder.Dispose();
