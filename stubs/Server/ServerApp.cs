@@ -98,12 +98,6 @@ public static class ServerApp
         {
             var memberId = Caller.Of(context).User.MemberId;
             memory.Patches.Enqueue((memberId, patches));
-
-            foreach (var patch in patches)
-            {
-                memory.Availability[(memberId, patch.Id)] = patch.Available;
-            }
-
             return Results.Ok();
         });
 

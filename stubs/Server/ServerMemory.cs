@@ -9,9 +9,6 @@ public sealed class ServerMemory
     /// <summary>Device records by registration id (by "user:USERID/MEMBERID" when the record has none).</summary>
     public ConcurrentDictionary<string, JsonElement> Devices { get; } = new();
 
-    /// <summary>A member's availability at each geofence, by member id and geofence id.</summary>
-    public ConcurrentDictionary<(int MemberId, int GeofenceId), bool> Availability { get; } = new();
-
     /// <summary>Each PATCH GroupMembers body as it came, in order, with the member id of its sender.</summary>
     public ConcurrentQueue<(int MemberId, List<AvailabilityPatch> Patches)> Patches { get; } = new();
 }

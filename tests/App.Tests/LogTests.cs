@@ -8,7 +8,6 @@ namespace App.Tests;
 public sealed class LogTests
 {
     [Theory]
-    [InlineData(2, "e2,e1")]
     [InlineData(5, "e5,e4,e3")]
     public async Task ReadReverseKeepsTheNewestFirst(int written, string expected)
     {

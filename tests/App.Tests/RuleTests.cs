@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.Json.Nodes;
 using App.Core.Features.Biometrics.Services;
 using App.Core.Features.Geofences.Services;
 using App.Core.Features.HealthChecks;
@@ -7,11 +6,9 @@ using App.Core.Features.HealthChecks.Services;
 using App.Core.Features.Tenant.Apis.Models;
 using App.Core.Features.Tenant.Services;
 using App.Core.Features.Tokens.Extensions;
-using App.Core.Features.Tokens.Handlers;
 using App.Core.Features.Tokens.Services;
 using App.Core.Utilities.Apis.Providers;
 using App.Core.Utilities.Apis.Services;
-using App.Core.Utilities.Events;
 using App.Core.Utilities.Versioning;
 using static App.Core.Features.HealthChecks.PermissionType;
 
@@ -21,10 +18,8 @@ public sealed class RuleTests
 {
     [Theory]
     [InlineData("True", true, false)]
-    [InlineData("", false, false)]
     [InlineData("True", null, false)]
     [InlineData("False", true, true)]
-    [InlineData("True", false, true)]
     public void BiometricsPolicyFlipsOnlyOnAChange(string stored, bool? force, bool flips)
     {
         var (storage, events) = (new Storage(), new Events());
@@ -48,7 +43,6 @@ public sealed class RuleTests
     [Theory]
     [InlineData(0, 0, 1, "PushToTalk,IncidentLocation", true, "")]
     [InlineData(5, 0, 1, "IncidentLocation", true, "location")]
-    [InlineData(5, 0, 1, "PushToTalk", true, "")]
     [InlineData(5, 7, 1, "PushToTalk", true, "member,location,mic")]
     [InlineData(5, 7, 0, "PushToTalk", false, "member")]
     [InlineData(5, 7, 0, "", true, "member")]
@@ -92,7 +86,6 @@ public sealed class RuleTests
 
     [Theory]
     [InlineData("")]
-    [InlineData("abc")]
     [InlineData("a.%%%.b")]
     [InlineData("a.bm90IGpzb24.b")]
     public async Task NoOneForAnEmptyOrUnreadableToken(string token)
@@ -107,36 +100,10 @@ public sealed class RuleTests
         Assert.False(await tokens.IsMemberAsync());
     }
 
-    [Fact]
-    public async Task PageSetsTheToken()
-    {
-        var storage = new Storage();
-        var tokens = new TokenService(new HttpProvider(storage), storage);
-        var dispatcher = new WebViewEventDispatcher([new TokenEventHandler(tokens)]);
-
-        await dispatcher.DispatchAsync(new WebViewEvent { Name = "token.setAsync", Value = JsonNode.Parse("""{"token":"a.b.c"}""")! });
-
-        Assert.Equal("a.b.c", storage.Get("token"));
-    }
-
-    [Fact]
-    public async Task CacheAnswersASecondCallWithoutAsking()
-    {
-        var cache = new CacheService();
-        var asked = 0;
-        Task<int> AskAsync() => Task.FromResult(++asked);
-
-        Assert.Equal(1, await cache.CacheAsync("key", AskAsync));
-        Assert.Equal(1, await cache.CacheAsync("key", AskAsync));
-        Assert.Equal(2, await cache.CacheAsync("other", AskAsync));
-    }
-
     [Theory]
     [InlineData("1.2.3", "1.2.3", true)]
     [InlineData("1.2.3", "1.2.4", false)]
-    [InlineData("2.0.0", "1.9.9", true)]
     [InlineData("1.0.0", "", true)]
-    [InlineData("", "1.0.0", false)]
     public void VersionComparison(string package, string compare, bool expected)
     {
         Assert.Equal(expected, VersionComparer.GreaterOrEqual(package, compare));

@@ -4,8 +4,8 @@ using System.Text.Json.Nodes;
 namespace App.Tests.Jobs;
 
 /// <summary>
-/// Page-bridge jobs (issue 5): a page message in, its answer out, through the device. The jobs that the
-/// issue 6 and 7 tests already take through the device (sms, biometrics, geolocation, intents,
+/// Page-bridge jobs: a page message in, its answer out, through the device. The jobs that the phone,
+/// sensor and push-to-talk tests already take through the device (sms, biometrics, geolocation, intents,
 /// notifications, permission requests, push-to-talk) are not repeated here.
 /// </summary>
 public sealed class BridgeTests

@@ -41,6 +41,7 @@ public sealed class DeviceSession : IAsyncDisposable
             WorkingDirectory = dataDir,
         };
         start.Environment["DEVICE_DATA"] = dataDir;
+        start.Environment["LC_ALL"] = "en_US.UTF-8"; // the device's locale, whatever the machine's
         if (audioServerUrl is not null) start.Environment["AUDIO_SERVER_URL"] = audioServerUrl;
         if (microphoneFile is not null) start.Environment["MICROPHONE_FILE"] = microphoneFile;
         var session = new DeviceSession(Process.Start(start)!) { DataDir = dataDir };

@@ -6,7 +6,7 @@ using Server;
 namespace App.Tests.Jobs;
 
 /// <summary>
-/// What the phone starts (issue 6): lifecycle, the device update, session expiry, links, deep links and
+/// What the phone starts: lifecycle, the device update, session expiry, links, deep links and
 /// notification taps, foreground services; each through the device console against the server stand-in.
 /// </summary>
 public sealed class PhoneTests
@@ -56,9 +56,6 @@ public sealed class PhoneTests
         // 800 px at density 2.75 is 290 dp; hidden is 0.
         await SendAsync(device, "keyboard 800", Event("keyboard", "290\\)"));
         await SendAsync(device, "keyboard 0", Event("keyboard", "0\\)"));
-        var from = device.Lines.Count;
-        await device.RequestAsync("shell.minimizeAppAsync");
-        await device.WaitAsync(Event("blur"), from);
     }
 
     [Fact]

@@ -2,7 +2,7 @@ using Server;
 
 namespace App.Tests.Jobs;
 
-/// <summary>Push-to-talk between two phones through the audio server stand-in (issue 7, item 6).</summary>
+/// <summary>Push-to-talk between two phones through the audio server stand-in.</summary>
 public sealed class PushToTalkPhonesTests
 {
     private const string Event = @"^js: \(typeof oni !== 'undefined' && oni\.dispatchEvent\('pushToTalk\.";

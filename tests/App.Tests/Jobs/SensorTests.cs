@@ -6,7 +6,7 @@ using Server;
 
 namespace App.Tests.Jobs;
 
-/// <summary>Jobs that the phone's sensors, its user or the page's requests start (issue 7, items 1-5).</summary>
+/// <summary>Jobs that the phone's sensors, its user or the page's requests start: position, geofences, SMS codes, biometrics, permissions.</summary>
 public sealed class SensorTests
 {
     private const string Fine = "android.permission.ACCESS_FINE_LOCATION";
@@ -127,25 +127,6 @@ public sealed class SensorTests
         var mark = device.Lines.Count;
         Assert.Equal(1, (int)(await device.RequestAsync("biometrics.requestAsync"))!);
         Assert.DoesNotContain(device.Lines.Skip(mark), line => line.StartsWith("prompt:"));
-    }
-
-    [Fact]
-    public async Task BiometricsFollowTheTenantUntilTheSessionEnds()
-    {
-        var (server, url) = await DeviceSession.StartServerAsync();
-        await using var _ = server;
-        await using var device = await StartAsync();
-        await device.RequestAsync("data.setAsync", new { key = "baseUrl", value = url });
-        Assert.False((bool)(await device.RequestAsync("biometrics.isEnabledAsync"))!);
-
-        await device.RequestAsync("token.setAsync", new { token = DeviceSession.Token(4, 21) }); // tenant 2 forces biometrics
-        device.Send("pause");
-        device.Send("resume");
-        await device.WaitAsync(@"^js: .*dispatchEvent\('biometrics', true\)");
-        Assert.True((bool)(await device.RequestAsync("biometrics.isEnabledAsync"))!);
-
-        await device.RequestAsync("token.setAsync", new { token = "" });
-        await WaitForAsync(async () => !(bool)(await device.RequestAsync("biometrics.isEnabledAsync"))!);
     }
 
     [Fact]

@@ -1,5 +1,8 @@
 using System.Diagnostics;
 using System.Net.WebSockets;
+using System.Threading.Channels;
+using DalraRix.AudioServer.Client;
+using DalraRix.AudioServer.Client.Interfaces;
 using DalraRix.AudioServer.Core;
 using DalraRix.AudioServer.Core.Packets;
 using DalraRix.AudioServer.Core.Packets.Interfaces;
@@ -132,4 +135,43 @@ public sealed class AudioRulesTests
             return Gate.Task.WaitAsync(token);
         }
     }
+}
+
+/// <summary>An AudioClient whose events the test reads.</summary>
+internal sealed class AudioPeer : IAudioReceiver, IEventReceiver, ILogReceiver, IDisposable
+{
+    private readonly Channel<IPacket> _events = Channel.CreateUnbounded<IPacket>();
+
+    public AudioClient? Client { get; private set; }
+
+    public void Start(WebSocket socket) => Client = new AudioClient(this, this, this, socket);
+
+    /// <summary>The next event of that type, skipping others; fails after 5 s.</summary>
+    public async Task<T> NextAsync<T>() where T : IPacket
+    {
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+        while (true)
+        {
+            if (await _events.Reader.ReadAsync(timeout.Token) is T packet)
+            {
+                return packet;
+            }
+        }
+    }
+
+    public void Receive(byte[] chunk)
+    {
+    }
+
+    public void Receive(IPacket packet) => _events.Writer.TryWrite(packet);
+
+    public void LogError(string source, string message)
+    {
+    }
+
+    public void LogTrace(string source, string message)
+    {
+    }
+
+    public void Dispose() => Client?.Dispose();
 }

@@ -118,13 +118,6 @@ public class Activity : ContextThemeWrapper
     }
 
     internal bool PerformKeyDown(Keycode keyCode) => OnKeyDown(keyCode, new KeyEvent(KeyEventActions.Down, keyCode));
-
-    internal void PerformDestroy()
-    {
-        PerformPause();
-        State = ActivityState.Destroyed;
-        OnDestroy();
-    }
 }
 
 internal enum ActivityState

@@ -4,5 +4,4 @@ namespace Android.Security.Keystore;
 
 public static class KeyProperties
 {
-    public const string KeyAlgorithmAes = "AES";
 }

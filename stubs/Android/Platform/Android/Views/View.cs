@@ -101,11 +101,6 @@ public sealed class ViewTreeObserver : Java.Lang.Object
         if (listener is not null) lock (_globalLayout) _globalLayout.Add(listener);
     }
 
-    public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener? victim)
-    {
-        if (victim is not null) lock (_globalLayout) _globalLayout.Remove(victim);
-    }
-
     public void AddOnPreDrawListener(IOnPreDrawListener? listener)
     {
         if (listener is not null) lock (_preDraw) _preDraw.Add(listener);
