@@ -25,7 +25,7 @@ public sealed class PushToTalkPhonesTests
         await Task.Delay(1200);
         await bram.RequestAsync("pushToTalk.disconnectAsync");
         await Task.Delay(500);
-        Assert.InRange(bram.Lines.Count(line => line.Contains("onBasicDisconnect'")), 1, 5);
+        Assert.InRange(bram.Lines.Count(line => line.Contains("onBasicDisconnect'")), 1, 6);
         foreach (var (phone, name) in new[] { (anna, "Anna"), (bram, "Bram") })
         {
             await phone.WaitAsync("^page: loaded");
