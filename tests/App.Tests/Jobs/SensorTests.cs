@@ -203,11 +203,9 @@ public sealed class SensorTests
     private static async Task<string> AnswerAsync(DeviceSession device, int id) =>
         (await device.WaitAsync($@"^js: oni\.dispatchResponse\({id}, (.*)\)$")).Groups[1].Value;
 
-    private static Task WaitForAsync(Func<bool> done) => WaitForAsync(() => Task.FromResult(done()));
-
-    private static async Task WaitForAsync(Func<Task<bool>> done)
+    private static async Task WaitForAsync(Func<bool> done)
     {
-        for (var i = 0; !await done(); i++)
+        for (var i = 0; !done(); i++)
         {
             Assert.True(i < 100, "not done after 20 s");
             await Task.Delay(200);
