@@ -69,6 +69,29 @@ public sealed class RuleTests
         Assert.Equal(want.Order(), checks.Keys.Order());
     }
 
+    [Fact]
+    public async Task MicrophoneFollowsTheGroupsOfTheMemberSignedIn()
+    {
+        using var server = new Server();
+        server.Answer = key => key switch
+        {
+            "GET /api/v1/Tenants/Settings" => (200, JsonSerializer.Serialize(new { app = new { }, modules = new[] { "PushToTalk" } })),
+            _ when key.StartsWith("GET /api/v1/GroupMembers/") => (200, JsonSerializer.Serialize(new[] { new { groupInstance = new { pushToTalkEnabled = key.EndsWith("/7") } } })),
+            _ => (404, "")
+        };
+        var storage = new Storage();
+        storage.Set("baseUrl", server.Url);
+        var (http, cache) = (new HttpProvider(storage), new CacheService());
+        var service = new HealthChecksService(Enum.GetValues<PermissionType>().Select(type => new Check(type)),
+            new GeofencesService(http, cache), new GroupMembersService(http, cache), new TenantService(http), new TokenService(http, storage));
+
+        foreach (var (memberId, microphone) in new[] { (7, true), (8, false) }) // one after the other, within the cache's lifetime
+        {
+            storage.Set("token", Jwt.For(new { userId = 5, memberId }));
+            Assert.Equal(microphone, (await service.CheckAllIsEnabledAsync()).ContainsKey("Microphone"));
+        }
+    }
+
     [Theory]
     [InlineData(3, 0)]
     [InlineData(3, 9)]
@@ -104,6 +127,8 @@ public sealed class RuleTests
     [InlineData("1.2.3", "1.2.3", true)]
     [InlineData("1.2.3", "1.2.4", false)]
     [InlineData("1.0.0", "", true)]
+    [InlineData("1.10.0", "2.0.0", false)]
+    [InlineData("1.2", "1.2.0-beta", true)]
     public void VersionComparison(string package, string compare, bool expected)
     {
         Assert.Equal(expected, VersionComparer.GreaterOrEqual(package, compare));

@@ -4,29 +4,30 @@ namespace App.Core.Utilities.Versioning;
 
 public static class VersionComparer
 {
-    private static readonly Regex Pattern = new(@"^(\d+)\.(\d+)\.(\d+)$");
+    private static readonly Regex Pattern = new(@"^(\d+)(?:\.(\d+))?(?:\.(\d+))?");
 
     /// <summary>
     /// Empty or null versions count as 0, so any real version is greater or equal to an empty one.
     /// </summary>
     public static bool GreaterOrEqual(string packageVersion, string compareVersion)
     {
-        return ParseInt(packageVersion) >= ParseInt(compareVersion);
+        return ParseVersion(packageVersion) >= ParseVersion(compareVersion);
     }
 
-    private static int ParseInt(string version)
+    private static Version ParseVersion(string version)
     {
         if (string.IsNullOrEmpty(version))
         {
-            return 0;
+            return new Version(0, 0, 0);
         }
 
+        // A missing part, such as the patch of "1.2", counts as 0; a suffix such as "-beta" after
+        // the numbers is left out.
         var match = Pattern.Match(version);
-        var major = int.Parse(match.Groups[1].Value);
-        var minor = int.Parse(match.Groups[2].Value);
-        var patch = int.Parse(match.Groups[3].Value);
-        // Packs parts into one number, e.g. 1.2.3 becomes 1203; a minor of 10 or more overlaps the
-        // next major.
-        return major * 1000 + minor * 100 + patch;
+        int.TryParse(match.Groups[1].Value, out var major);
+        int.TryParse(match.Groups[2].Value, out var minor);
+        int.TryParse(match.Groups[3].Value, out var patch);
+        // Compares part by part, e.g. 1.10.0 is greater than 1.9.0 and less than 2.0.0.
+        return new Version(major, minor, patch);
     }
 }

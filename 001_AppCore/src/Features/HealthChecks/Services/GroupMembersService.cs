@@ -13,8 +13,8 @@ public sealed class GroupMembersService
     private readonly CacheService _cacheService;
 
     /// <summary>
-    /// The API client is built once here. Every lookup goes through CacheService under the key
-    /// "groupMembers.GetAsync".
+    /// The API client is built once here. Every lookup goes through CacheService under a key of
+    /// "groupMembers.GetAsync" and the member id, so each member gets its own groups.
     /// </summary>
     public GroupMembersService(HttpProvider httpProvider, CacheService cacheService)
     {
@@ -24,7 +24,7 @@ public sealed class GroupMembersService
 
     public async Task<IApiResponse<List<GroupMemberViewModel>>> GetAsync(int id)
     {
-        return await _cacheService.CacheAsync("groupMembers.GetAsync",
+        return await _cacheService.CacheAsync($"groupMembers.GetAsync.{id}",
                 () => _api.GetAsync(id).OrDefault())
             .ConfigureAwait(false);
     }

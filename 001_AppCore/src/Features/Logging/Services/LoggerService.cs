@@ -72,12 +72,12 @@ public sealed class LoggerService
 
         /// <summary>
         /// Yields events oldest first, one JSON object per line. Yields nothing when the provider
-        /// has no folder.
+        /// has no folder or no event has been written yet.
         /// </summary>
         public async IAsyncEnumerable<LoggerEvent> ReadAsync()
         {
             var filePath = GetFilePath();
-            if (filePath == null)
+            if (filePath == null || !File.Exists(filePath))
             {
                 yield break;
             }
