@@ -103,7 +103,14 @@ public static class Device
     /// <summary>Switches: network, location, notifications, datasaver, battery-exempt, biometrics, screenlock.</summary>
     public static bool Is(string name) => SwitchSet.TryGetValue(name, out var on) && on;
 
-    public static void Set(string name, bool on) => SwitchSet[name] = on;
+    /// <summary>Raised after a switch is set.</summary>
+    public static event Action<string, bool>? SwitchChanged;
+
+    public static void Set(string name, bool on)
+    {
+        SwitchSet[name] = on;
+        SwitchChanged?.Invoke(name, on);
+    }
 
     public static void SetLocation(double latitude, double longitude, float accuracy)
     {

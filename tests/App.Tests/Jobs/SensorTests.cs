@@ -60,6 +60,10 @@ public sealed class SensorTests
         await Task.Delay(500);
         Assert.Equal(["1:False", "1:True,2:False"], Sent()[1..3].Order());
         Assert.Equal(["1:False,2:True", "2:True"], Sent()[3..].Order());
+        device.Send("set location off"); // the geofences are dropped with an error event, which the app passes over
+        await Task.Delay(1000);
+        Assert.DoesNotContain(@"""level"":""error""", (await device.RequestAsync("logger.readAsync", new { max = 50 }))!.ToJsonString());
+        device.Send("set location on");
 
         server.Services.GetRequiredService<ServerData>().Tenants[0].Users.RemoveAll(user => user.MemberId == 11); // the server refuses the session now
         device.Send("location 52.3791 4.9003 5");
@@ -106,8 +110,9 @@ public sealed class SensorTests
         (string[] Answers, string[] Prompts, int Result)[] cases =
         [
             (["pass"], [biometric], 2),
+            (["fail", "pass"], [biometric, biometric], 2), // an unrecognised try leaves the prompt open
             (["cancel", "pass"], [biometric, credential], 2),
-            (["fail", "fail"], [biometric, credential], 0),
+            (["cancel", "cancel"], [biometric, credential], 0),
         ];
         var id = 10;
         foreach (var (answers, prompts, result) in cases)
@@ -119,11 +124,7 @@ public sealed class SensorTests
         device.Send("set biometrics off");
         Post(device, ++id, "biometrics.requestAsync");
         Assert.Equal("2", await AnswerPromptsAsync(device, id, ["pass"], [credential]));
-        device.Send("set biometrics on");
-        device.Send("set screenlock off"); // no device credential: its fallback answers canceled without a prompt
-        Post(device, ++id, "biometrics.requestAsync");
-        Assert.Equal("0", await AnswerPromptsAsync(device, id, ["cancel"], [biometric]));
-        device.Send("set biometrics off");
+        device.Send("set screenlock off");
         var mark = device.Lines.Count;
         Assert.Equal(1, (int)(await device.RequestAsync("biometrics.requestAsync"))!);
         Assert.DoesNotContain(device.Lines.Skip(mark), line => line.StartsWith("prompt:"));
@@ -182,10 +183,11 @@ public sealed class SensorTests
         Assert.True(shows is null ? shown.Count == 0 : shown.Count == 1 && System.Text.RegularExpressions.Regex.IsMatch(shown[0], shows), $"type {type}: {string.Join(" | ", shown)}");
     }
 
-    /// <summary>Waits for each prompt and gives it its answer; no other prompt follows. Returns the request's answer.</summary>
+    /// <summary>Waits for each prompt and gives it its answer; no other prompt shows. Returns the request's answer.</summary>
     private static async Task<string> AnswerPromptsAsync(DeviceSession device, int id, string[] answers, string[] prompts)
     {
-        var from = device.Lines.Count;
+        var start = device.Lines.Count;
+        var from = start;
         foreach (var (answer, prompt) in answers.Zip(prompts))
         {
             await device.WaitAsync(prompt, from);
@@ -193,7 +195,7 @@ public sealed class SensorTests
             device.Send($"auth {answer}");
         }
         var result = await AnswerAsync(device, id);
-        Assert.DoesNotContain(device.Lines.Skip(from), line => line.StartsWith("prompt:"));
+        Assert.Equal(prompts.Length, device.Lines.Skip(start).Count(line => line.StartsWith("prompt:")));
         return result;
     }
 

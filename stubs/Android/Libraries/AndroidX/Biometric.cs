@@ -1,8 +1,8 @@
 // Stand-in: AndroidX Biometric as the app calls it. Which authenticators can be used follows the device's
 // `biometrics` (enrolled biometrics) and `screenlock` (a device credential) switches; a prompt is the
 // device's prompt (StandIn.Device.PromptAsync) and its answer comes back on the callback's executor:
-// pass -> succeeded, fail -> failed, cancel -> error; no prompt, but an error, when none of the allowed
-// authenticators is set up.
+// pass -> succeeded, fail -> failed with the prompt shown again for another try, cancel -> error; no
+// prompt, but an error, when none of the allowed authenticators is set up.
 using Android.Content;
 using AndroidX.AppCompat.App;
 using Java.Lang;
@@ -63,6 +63,11 @@ public sealed class BiometricPrompt : Java.Lang.Object
         var answer = BiometricManager.IsSetUp(info.AllowedAuthenticators)
             ? await Device.PromptAsync(info.Title, info.Description ?? string.Empty).ConfigureAwait(false)
             : null;
+        while (answer == "fail")
+        {
+            _executor.Execute(new Callback(_callback.OnAuthenticationFailed));
+            answer = await Device.PromptAsync(info.Title, info.Description ?? string.Empty).ConfigureAwait(false);
+        }
         _executor.Execute(new Callback(() =>
         {
             switch (answer)
@@ -75,9 +80,6 @@ public sealed class BiometricPrompt : Java.Lang.Object
                     break;
                 case "pass":
                     _callback.OnAuthenticationSucceeded(new AuthenticationResult());
-                    break;
-                case "fail":
-                    _callback.OnAuthenticationFailed();
                     break;
                 default:
                     _callback.OnAuthenticationError(
@@ -142,7 +144,11 @@ public sealed class BiometricPrompt : Java.Lang.Object
                 return this;
             }
 
-            public PromptInfo Build() => new(_title, _description, _negativeButtonText, _allowedAuthenticators);
+            /// <summary>As AndroidX: the device credential alone is an unsupported combination below API 30.</summary>
+            public PromptInfo Build() =>
+                _allowedAuthenticators == BiometricManager.Authenticators.DeviceCredential && !OperatingSystem.IsAndroidVersionAtLeast(30)
+                    ? throw new IllegalArgumentException($"Authenticator combination is unsupported on API {(int)Android.OS.Build.VERSION.SdkInt}: DEVICE_CREDENTIAL")
+                    : new(_title, _description, _negativeButtonText, _allowedAuthenticators);
         }
     }
 

@@ -3,7 +3,8 @@
 // from the stand-in device. Registrations are kept here, as Play services keeps them: on each new fix
 // (StandIn.Device.LocationChanged) every location-update registration gets a LocationResult, and every
 // geofence whose inside/outside state changed gets an enter or exit transition, both sent to their
-// pending intents. Geofences added while the fix lies inside them get an enter at once.
+// pending intents. Geofences added while the fix lies inside them get an enter at once. Turning the
+// location switch off removes every geofence and sends each registration an error event.
 using Android.App;
 using Android.Content;
 using Android.Gms.Common.Apis;
@@ -107,7 +108,11 @@ internal static class LocationRegistry
     private static readonly Dictionary<PendingIntent, Context> Updates = new();
     private static readonly List<Fence> Fences = [];
 
-    static LocationRegistry() => Device.LocationChanged += OnLocationChanged;
+    static LocationRegistry()
+    {
+        Device.LocationChanged += OnLocationChanged;
+        Device.SwitchChanged += OnSwitchChanged;
+    }
 
     public static Task<T> Run<T>(Func<T> func)
     {
@@ -188,6 +193,25 @@ internal static class LocationRegistry
         lock (Lock)
         {
             return Fences.RemoveAll(fence => fence.Intent == intent) > 0;
+        }
+    }
+
+    /// <summary>With location turned off, the geofences are removed and each registration gets an error event.</summary>
+    private static void OnSwitchChanged(string name, bool on)
+    {
+        if (on || !name.Equals("location", StringComparison.OrdinalIgnoreCase))
+        {
+            return;
+        }
+        List<Fence> removed;
+        lock (Lock)
+        {
+            removed = [.. Fences];
+            Fences.Clear();
+        }
+        foreach (var fence in removed.DistinctBy(fence => fence.Intent))
+        {
+            fence.Intent.Send(fence.Context, 0, new Intent().PutExtra(GeofencingExtra, new GeofencingEvent(-1, null)));
         }
     }
 

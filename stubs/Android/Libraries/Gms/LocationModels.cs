@@ -206,7 +206,7 @@ public sealed class GeofencingRequest : Java.Lang.Object
 /// <summary>A geofence transition as delivered in a pending intent's extras (parcelable for that).</summary>
 public sealed class GeofencingEvent : Java.Lang.Object, IParcelable
 {
-    internal GeofencingEvent(int geofenceTransition, IList<IGeofence> triggeringGeofences)
+    internal GeofencingEvent(int geofenceTransition, IList<IGeofence>? triggeringGeofences)
     {
         GeofenceTransition = geofenceTransition;
         TriggeringGeofences = triggeringGeofences;
@@ -214,7 +214,11 @@ public sealed class GeofencingEvent : Java.Lang.Object, IParcelable
 
     public int GeofenceTransition { get; }
 
-    public IList<IGeofence> TriggeringGeofences { get; }
+    /// <summary>Null for an error event.</summary>
+    public IList<IGeofence>? TriggeringGeofences { get; }
+
+    /// <summary>True for an error event (geofencing not available), which names no geofences.</summary>
+    public bool HasError => TriggeringGeofences is null;
 
     /// <summary>The event an intent carries; null for an intent that is not a geofence transition.</summary>
     public static GeofencingEvent? FromIntent(Intent? intent) =>

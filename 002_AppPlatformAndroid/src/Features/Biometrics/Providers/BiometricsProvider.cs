@@ -70,7 +70,10 @@ public sealed class BiometricsProvider(
         var promptInfo = new AndroidBiometricPrompt.PromptInfo.Builder()
             .SetTitle(Language.Get("Authentication"))
             .SetDescription(Language.Get("DeviceCredentialsDescription"))
-            .SetAllowedAuthenticators((int)BiometricManager.Authenticators.DeviceCredential)
+            // Below API 30 the device credential is a supported choice only together with biometrics.
+            .SetAllowedAuthenticators((int)(OperatingSystem.IsAndroidVersionAtLeast(30)
+                ? BiometricManager.Authenticators.DeviceCredential
+                : BiometricManager.Authenticators.BiometricWeak | BiometricManager.Authenticators.DeviceCredential))
             .Build();
         activity.RunOnUiThread(() => prompt.Authenticate(promptInfo));
         return tcs.Task;

@@ -18,10 +18,12 @@ public class BiometricAuthenticationCallback(TaskCompletionSource<Core.Features.
         tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.Canceled);
 
     /// <summary>
-    /// A single unrecognised attempt also ends the wait as not authenticated.
+    /// An unrecognised attempt leaves the prompt open for a retry, so it ends nothing; the outcome
+    /// comes with success or an error.
     /// </summary>
-    public override void OnAuthenticationFailed() =>
-        tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.Canceled);
+    public override void OnAuthenticationFailed()
+    {
+    }
 
     public override void OnAuthenticationSucceeded(AndroidBiometricPrompt.AuthenticationResult result) =>
         tcs.TrySetResult(Core.Features.Biometrics.BiometricsStatus.Success);

@@ -36,7 +36,8 @@ internal sealed class GeofencingService
     public async Task IntentAsync(Intent? intent)
     {
         var events = GeofencingEvent.FromIntent(intent);
-        if (events is null)
+        // An error event, e.g. when location is turned off, names no geofences.
+        if (events is null || events.HasError)
             return;
 
         var patches = await ToPatchAsync(events).ConfigureAwait(false);

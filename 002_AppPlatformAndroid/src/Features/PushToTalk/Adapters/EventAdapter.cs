@@ -34,14 +34,12 @@ internal sealed class EventAdapter(EventService eventService) : IEventReceiver
 					Name = "pushToTalk.onBasicDisconnect"
 				});
 				return;
-			// Status packets are published under the disconnect event name, so listeners see them
-			// on that name with a payload.
 			case BasicStatus basicStatus:
 			{
 				var value = new BasicStatusJson(basicStatus).ToJsonNode();
 				eventService.Send(new WebViewEvent
 				{
-					Name = "pushToTalk.onBasicDisconnect",
+					Name = "pushToTalk.onBasicStatus",
 					Value = value
 				});
 				return;

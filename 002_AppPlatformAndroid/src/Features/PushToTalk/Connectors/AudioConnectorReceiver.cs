@@ -74,8 +74,9 @@ internal sealed class AudioConnectorReceiver : IDisposable, IAudioReceiver
 	{
 		if (disposing && !_isDisposed)
 		{
-			// The track is stopped but not released here.
+			// The track is stopped, then released.
 			_audio.Stop();
+			_audio.Release();
 		}
 
 		_isDisposed = true;

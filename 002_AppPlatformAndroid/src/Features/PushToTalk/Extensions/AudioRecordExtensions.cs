@@ -24,9 +24,9 @@ internal static class AudioRecordExtensions
 			// current offset.
 			var count = await stream.ReadAsync(buffer, currentOffset, remainingCount).ConfigureAwait(false);
 
-			// Zero bytes ends the loop early and returns a partial count; a negative error code
-			// from the read is not checked here.
-			if (count == 0)
+			// Zero bytes or a negative error code from the read ends the loop early and returns
+			// the partial count.
+			if (count <= 0)
 			{
 				return currentCount;
 			}

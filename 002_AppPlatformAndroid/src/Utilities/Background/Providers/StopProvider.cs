@@ -22,6 +22,8 @@ internal sealed class StopProvider : IStopProvider
 
     private readonly Core.Features.Logging.Logger _logger;
 
+    private readonly SemaphoreSlim _semaphore = new(1, 1);
+
     private readonly TokenService _tokenService;
 
     public StopProvider(IEventService eventService, InstanceProvider instanceProvider, LoggerProvider loggerProvider, TokenService tokenService)
@@ -40,13 +42,21 @@ internal sealed class StopProvider : IStopProvider
         {
             return;
         }
-        if (!await _tokenService.IsMemberAsync().ConfigureAwait(false))
+        // The check and the logout hold one lock, so of several 401s at once the later ones find
+        // membership already cleared and are skipped: one expired session logs out and notifies once.
+        await _semaphore.WaitAsync().ConfigureAwait(false);
+        try
         {
-            return;
+            if (!await _tokenService.IsMemberAsync().ConfigureAwait(false))
+            {
+                return;
+            }
+            await BackgroundProcessesAsync().ConfigureAwait(false);
         }
-        // Running it when membership was already cleared is skipped, so one expired session logs
-        // out and notifies once.
-        await BackgroundProcessesAsync().ConfigureAwait(false);
+        finally
+        {
+            _semaphore.Release();
+        }
     }
 
     private async Task BackgroundProcessesAsync()
@@ -87,7 +97,7 @@ internal sealed class StopProvider : IStopProvider
                           .SetAutoCancel(true)
                           .SetContentIntent(PendingIntent.GetActivity(context, id, intent, PendingIntentFlags.Immutable))
                           .SetContentText(Language.Get("SessionExpiredNotification"))
-                          .SetSmallIcon(2131230841)
+                          .SetSmallIcon(Resource.Drawable.ic_notification)
                           .Build();
         
         // Send

@@ -216,6 +216,8 @@ public sealed class AudioTrack : Java.Lang.Object
         }
     }
 
+    public void Release() => _playing = false;
+
     private void Report()
     {
         if (_unreported > 0)

@@ -26,7 +26,7 @@ internal abstract class BackgroundComponent : Service
                           .SetCategory(Notification.CategoryService)
                           .SetContentIntent(PendingIntent.GetActivity(this, foregroundId, intent, PendingIntentFlags.Immutable))
                           .SetContentText(Language.Get("ForegroundNotification"))
-                          .SetSmallIcon(2131230841)
+                          .SetSmallIcon(Resource.Drawable.ic_notification)
                           .SetOngoing(true)
                           .Build();
 
