@@ -36,9 +36,16 @@ internal sealed class GeofencingService
     public async Task IntentAsync(Intent? intent)
     {
         var events = GeofencingEvent.FromIntent(intent);
-        // An error event, e.g. when location is turned off, names no geofences.
-        if (events is null || events.HasError)
+        if (events is null)
             return;
+
+        // An error event, e.g. when location is turned off, names no geofences, and the geofences
+        // are gone: forgetting the registered list lets the next update add them again.
+        if (events.HasError)
+        {
+            _previousState = null;
+            return;
+        }
 
         var patches = await ToPatchAsync(events).ConfigureAwait(false);
         _patchService.RunAsync(patches).Track();
