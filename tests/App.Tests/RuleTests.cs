@@ -59,11 +59,8 @@ public sealed class RuleTests
         var storage = new Storage();
         storage.Set("baseUrl", server.Url);
         storage.Set("token", userId > 0 ? Jwt.For(new { userId, memberId }) : "");
-        var (http, cache) = (new HttpProvider(storage), new CacheService());
-        var service = new HealthChecksService(Enum.GetValues<PermissionType>().Select(type => new Check(type)),
-            new GeofencesService(http, cache), new GroupMembersService(http, cache), new TenantService(http), new TokenService(http, storage));
 
-        var checks = await service.CheckAllIsEnabledAsync();
+        var checks = await HealthChecksFor(storage).CheckAllIsEnabledAsync();
 
         var want = expected.Split(",", StringSplitOptions.RemoveEmptyEntries).Prepend("").SelectMany(group => Groups[group]).Select(type => type.ToString());
         Assert.Equal(want.Order(), checks.Keys.Order());
@@ -81,15 +78,21 @@ public sealed class RuleTests
         };
         var storage = new Storage();
         storage.Set("baseUrl", server.Url);
-        var (http, cache) = (new HttpProvider(storage), new CacheService());
-        var service = new HealthChecksService(Enum.GetValues<PermissionType>().Select(type => new Check(type)),
-            new GeofencesService(http, cache), new GroupMembersService(http, cache), new TenantService(http), new TokenService(http, storage));
+        var service = HealthChecksFor(storage);
 
         foreach (var (memberId, microphone) in new[] { (7, true), (8, false) }) // one after the other, within the cache's lifetime
         {
             storage.Set("token", Jwt.For(new { userId = 5, memberId }));
             Assert.Equal(microphone, (await service.CheckAllIsEnabledAsync()).ContainsKey("Microphone"));
         }
+    }
+
+    /// <summary>The health checks service as the app joins it, every check enabled, over one shared cache.</summary>
+    private static HealthChecksService HealthChecksFor(Storage storage)
+    {
+        var (http, cache) = (new HttpProvider(storage), new CacheService());
+        return new HealthChecksService(Enum.GetValues<PermissionType>().Select(type => new Check(type)),
+            new GeofencesService(http, cache), new GroupMembersService(http, cache), new TenantService(http), new TokenService(http, storage));
     }
 
     [Theory]

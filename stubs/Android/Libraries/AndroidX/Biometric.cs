@@ -60,13 +60,12 @@ public sealed class BiometricPrompt : Java.Lang.Object
 
     private async System.Threading.Tasks.Task AuthenticateAsync(PromptInfo info)
     {
-        var answer = BiometricManager.IsSetUp(info.AllowedAuthenticators)
-            ? await Device.PromptAsync(info.Title, info.Description ?? string.Empty).ConfigureAwait(false)
-            : null;
+        Task<string> PromptAsync() => Device.PromptAsync(info.Title, info.Description ?? string.Empty);
+        var answer = BiometricManager.IsSetUp(info.AllowedAuthenticators) ? await PromptAsync().ConfigureAwait(false) : null;
         while (answer == "fail")
         {
             _executor.Execute(new Callback(_callback.OnAuthenticationFailed));
-            answer = await Device.PromptAsync(info.Title, info.Description ?? string.Empty).ConfigureAwait(false);
+            answer = await PromptAsync().ConfigureAwait(false);
         }
         _executor.Execute(new Callback(() =>
         {
