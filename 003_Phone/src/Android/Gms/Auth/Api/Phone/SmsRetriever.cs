@@ -9,15 +9,15 @@ namespace Android.Gms.Auth.Api.Phone
 	public sealed class SmsRetriever : global::Java.Lang.Object {
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/field[@name='EXTRA_SMS_MESSAGE']"
 		[Register ("EXTRA_SMS_MESSAGE")]
-		public const string ExtraSmsMessage = (string) "com.google.android.gms.auth.api.phone.EXTRA_SMS_MESSAGE";
+		public const string ExtraSmsMessage = "com.google.android.gms.auth.api.phone.EXTRA_SMS_MESSAGE";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/field[@name='SEND_PERMISSION']"
 		[Register ("SEND_PERMISSION")]
-		public const string SendPermission = (string) "com.google.android.gms.auth.api.phone.permission.SEND";
+		public const string SendPermission = "com.google.android.gms.auth.api.phone.permission.SEND";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/field[@name='SMS_RETRIEVED_ACTION']"
 		[Register ("SMS_RETRIEVED_ACTION")]
-		public const string SmsRetrievedAction = (string) "com.google.android.gms.auth.api.phone.SMS_RETRIEVED";
+		public const string SmsRetrievedAction = "com.google.android.gms.auth.api.phone.SMS_RETRIEVED";
 
 		/// <summary>
 		/// Static JNI member cache keyed by the Java class name; every handle and method lookup in
@@ -51,7 +51,7 @@ namespace Android.Gms.Auth.Api.Phone
 
 		// Metadata.xml XPath method reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/method[@name='getClient' and count(parameter)=1 and parameter[1][@type='android.app.Activity']]"
 		[Register ("getClient", "(Landroid/app/Activity;)Lcom/google/android/gms/auth/api/phone/SmsRetrieverClient;", "")]
-		public static unsafe global::Android.Gms.Auth.Api.Phone.SmsRetrieverClient? GetClient (global::Android.App.Activity? a)
+		public static unsafe global::Android.Gms.Auth.Api.Phone.SmsRetrieverClient? GetClient (global::Android.App.Activity? activity)
 		{
 			// The id joins the Java method name and its JNI signature, so it must match the
 			// registered signature exactly or lookup fails.
@@ -59,7 +59,7 @@ namespace Android.Gms.Auth.Api.Phone
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				// A null activity is passed to Java as a null reference rather than throwing here.
-				__args [0] = new JniArgumentValue ((a == null) ? IntPtr.Zero : ((global::Java.Lang.Object) a).Handle);
+				__args [0] = new JniArgumentValue ((activity == null) ? IntPtr.Zero : activity.Handle);
 				var __rm = _members.StaticMethods.InvokeObjectMethod (__id, __args);
 				// The returned local reference is handed over to the wrapper, which then owns and
 				// releases it.
@@ -67,24 +67,23 @@ namespace Android.Gms.Auth.Api.Phone
 			} finally {
 				// Keeps the argument's managed peer alive until the Java call returns, so its
 				// handle cannot be collected mid-call.
-				GC.KeepAlive (a);
+				GC.KeepAlive (activity);
 			}
 		}
 
 		// Metadata.xml XPath method reference: path="/api/package[@name='com.google.android.gms.auth.api.phone']/class[@name='SmsRetriever']/method[@name='getClient' and count(parameter)=1 and parameter[1][@type='android.content.Context']]"
 		[Register ("getClient", "(Landroid/content/Context;)Lcom/google/android/gms/auth/api/phone/SmsRetrieverClient;", "")]
-		public static unsafe global::Android.Gms.Auth.Api.Phone.SmsRetrieverClient? GetClient (global::Android.Content.Context? a)
+		public static unsafe global::Android.Gms.Auth.Api.Phone.SmsRetrieverClient? GetClient (global::Android.Content.Context? context)
 		{
 			const string __id = "getClient.(Landroid/content/Context;)Lcom/google/android/gms/auth/api/phone/SmsRetrieverClient;";
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				// Same null handling as the Activity overload; the cast picks the Context
-				// signature.
-				__args [0] = new JniArgumentValue ((a == null) ? IntPtr.Zero : ((global::Java.Lang.Object) a).Handle);
+				// Same null handling as the Activity overload; the id picks the Context signature.
+				__args [0] = new JniArgumentValue ((context == null) ? IntPtr.Zero : context.Handle);
 				var __rm = _members.StaticMethods.InvokeObjectMethod (__id, __args);
 				return global::Java.Lang.Object.GetObject<global::Android.Gms.Auth.Api.Phone.SmsRetrieverClient> (__rm.Handle, JniHandleOwnership.TransferLocalRef);
 			} finally {
-				GC.KeepAlive (a);
+				GC.KeepAlive (context);
 			}
 		}
 
