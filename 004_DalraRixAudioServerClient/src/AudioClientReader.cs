@@ -26,8 +26,8 @@ namespace DalraRix.AudioServer.Client
 
         public AudioClientReader(Canceller canceller, Interfaces.ILogReceiver logReceiver, WebSocket socket)
         {
-            // Both queues take up to 1875 packets; the audio queue also gets 10 as its second
-            // argument.
+            // Both queues take up to 1875 packets (30 s of 16 ms chunks); audio comes out only
+            // once 10 chunks are buffered.
             _audioQueue = new PacketQueue(1875, 10);
             _canceller = canceller;
             _eventQueue = new PacketQueue(1875, 0);
@@ -72,7 +72,7 @@ namespace DalraRix.AudioServer.Client
             {
                 // No message may exceed 129 bytes; a longer one fills the buffer and leaves count
                 // at 0.
-                var buffer = new byte[129];
+                var buffer = new byte[PacketConverter.MaxLength];
 
                 var count = buffer.Length;
                 var offset = 0;

@@ -78,7 +78,7 @@ namespace DalraRix.AudioServer.Client
             {
                 // One 129-byte buffer is reused for every send, matching the reader's message
                 // limit.
-                var buffer = new byte[129];
+                var buffer = new byte[PacketConverter.MaxLength];
 
                 var cancellationTask = _canceller.Task;
 
