@@ -43,8 +43,8 @@ public static class Native
     }
 
     /// <summary>
-    /// Only faults from awaiting the returned task are logged; the task itself is awaited off the
-    /// captured context.
+    /// A fault of the handler or of its task is logged; the task is awaited off the captured
+    /// context.
     /// </summary>
     public static async Task TryInvokeAsync(Func<Task> handlerAsync)
     {

@@ -22,7 +22,7 @@ public sealed class WebViewEventDispatcher
     public async Task<object?> DispatchAsync(WebViewEvent @event)
     {
         // ToList forces every handler to run, even after an earlier one has claimed the event.
-        var eventTask = _eventHandlers.Select((IEventHandler handler) => handler.EventAsync(@event.Name, @event.Value)).ToList().FirstOrDefault((Task<object?> task) => task != null);
+        var eventTask = _eventHandlers.Select(handler => handler.EventAsync(@event.Name, @event.Value)).ToList().FirstOrDefault(task => task != null);
         return eventTask != null ? await eventTask.ConfigureAwait(continueOnCapturedContext: false) : null;
     }
 }

@@ -11,7 +11,7 @@ public static class ReflectionExtensions
     /// </summary>
     public static T WithAutoProperty<T>(this T source, string propertyName, object value)
     {
-        var backingField = source.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault((FieldInfo x) => x.Name == $"<{propertyName}>k__BackingField");
+        var backingField = source.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault(x => x.Name == $"<{propertyName}>k__BackingField");
         if (backingField != null)
         {
             backingField.SetValue(source, value);

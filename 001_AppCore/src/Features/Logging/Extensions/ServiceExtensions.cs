@@ -42,9 +42,9 @@ public static class ServiceExtensions
             .Take(10)
             .Reverse();
 
-        foreach (var x in relatedEvents)
+        foreach (var relatedEvent in relatedEvents)
         {
-            analyticsProvider.TrackEvent(x);
+            analyticsProvider.TrackEvent(relatedEvent);
         }
 
         analyticsProvider.TrackEvent(@event);
