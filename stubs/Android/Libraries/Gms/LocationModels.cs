@@ -17,11 +17,17 @@ public static class Geofence
 {
     public const int GeofenceTransitionEnter = 1;
     public const int GeofenceTransitionExit = 2;
+    public const long NeverExpire = -1;
 }
 
 public static class GeofenceStatusCodes
 {
     public const int GeofenceNotAvailable = 1000;
+}
+
+public sealed class LocationSettingsStatusCodes : Android.Gms.Common.Apis.CommonStatusCodes
+{
+    public const int SettingsChangeUnavailable = 8502;
 }
 
 public sealed class LocationRequest : Java.Lang.Object

@@ -81,7 +81,7 @@ internal sealed class GeofenceComponent : BackgroundComponent
     public override void OnCreate() => Native.TryInvoke(() =>
     {
         // The foreground service type argument is only passed on Android 10 (API 29) and later.
-        BindForegroundService(3, OperatingSystem.IsAndroidVersionAtLeast(29) ? ForegroundService.TypeLocation : null);
+        BindForegroundService(Constants.ForegroundGeofences, OperatingSystem.IsAndroidVersionAtLeast(29) ? ForegroundService.TypeLocation : null);
         _workerChannel.EnqueueAsync(() =>
         {
             this.RegisterInstance();

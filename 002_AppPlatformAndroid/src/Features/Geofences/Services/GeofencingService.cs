@@ -75,7 +75,7 @@ internal sealed class GeofencingService
         // removal below matches the PendingIntent used for the earlier registration.
         var pendingIntent = PendingIntent.GetService(
             context,
-            1000,
+            Constants.IntentGeofences,
             new Intent(context, typeof(GeofenceComponent)),
             PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Mutable);
 
@@ -114,7 +114,7 @@ internal sealed class GeofencingService
                 model.Latitude,
                 model.Longitude,
                 model.Radius)
-            .SetExpirationDuration(-1)
+            .SetExpirationDuration(Geofence.NeverExpire)
             .SetRequestId(model.Id.ToString())
             .SetTransitionTypes(Geofence.GeofenceTransitionEnter | Geofence.GeofenceTransitionExit)
             .Build();

@@ -114,11 +114,11 @@ internal sealed class GeolocationService
             _patchStates.Clear();
             _previousState = state;
         }
-        catch (global::Android.Gms.Common.Apis.ApiException ex) when (ex.StatusCode is 6)
+        catch (global::Android.Gms.Common.Apis.ApiException ex) when (ex.StatusCode is LocationSettingsStatusCodes.ResolutionRequired)
         {
             await _logger.DebugAsync(nameof(UpdateAsync), new { Message = "Failed_6" }).ConfigureAwait(false);
         }
-        catch (global::Android.Gms.Common.Apis.ApiException ex) when (ex.StatusCode is 8502)
+        catch (global::Android.Gms.Common.Apis.ApiException ex) when (ex.StatusCode is LocationSettingsStatusCodes.SettingsChangeUnavailable)
         {
             await _logger.DebugAsync(nameof(UpdateAsync), new { Message = "Failed_8502" }).ConfigureAwait(false);
         }
@@ -153,7 +153,7 @@ internal sealed class GeolocationService
             var isInside = Math.Max(0.0f, distance - Math.Min(accuracy, 2000.0f)) <= geofence.Radius;
             // A change is either the first result for this geofence or a flip from its last
             // reported state.
-            var isChange = !_patchStates.TryGetValue(geofence.Id, out var isInside2) || isInside != isInside2;
+            var isChange = !_patchStates.TryGetValue(geofence.Id, out var wasInside) || isInside != wasInside;
             var eventData = new EventData(geofence.Id, accuracy, geofence.Radius, isInside, isChange);
 
             await _logger.DebugAsync(nameof(ToPatchAsync), eventData).ConfigureAwait(false);

@@ -81,10 +81,10 @@ internal sealed class PatchService
             else
             {
                 var endTime = DateTimeOffset.Now;
-                var elaspedTime = endTime - beginTime;
+                var elapsedTime = endTime - beginTime;
                 // Each attempt starts at least 18 seconds after the one before it, counting the
                 // time the request took; a 5 s request waits 13 s.
-                var delayTime = Math.Max(0, (int)(18000d - elaspedTime.TotalMilliseconds));
+                var delayTime = Math.Max(0, (int)(18000d - elapsedTime.TotalMilliseconds));
 
                 if (delayTime > 0)
                 {
@@ -130,7 +130,7 @@ internal sealed class PatchService
             PendingIntentFlags.Immutable
         );
 
-        var notification = new Notification.Builder(context, "355c0a83-8b77-40c1-b47c-e114681ed436")
+        var notification = new Notification.Builder(context, Constants.ChannelMessageId)
             .SetAutoCancel(true)!
             .SetContentIntent(pendingIntent)!
             .SetContentText(Language.Get("GeofenceFailedNotification"))!

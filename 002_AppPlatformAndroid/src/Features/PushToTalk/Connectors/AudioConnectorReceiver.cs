@@ -32,7 +32,7 @@ internal sealed class AudioConnectorReceiver : IDisposable, IAudioReceiver
 		var audioFormat = new AudioFormat.Builder()?.SetChannelMask(channelOut)?.SetEncoding(audioEncoding)?.SetSampleRate(sampleRateInHz)?.Build();
 		// Buffer size 2 with stream mode; the track is started at once so writes play as they
 		// arrive.
-		_audio = new AudioTrack(audioAttributes, audioFormat, 2, AudioTrackMode.Stream, 0);
+		_audio = new AudioTrack(audioAttributes, audioFormat, 2, AudioTrackMode.Stream, AudioManager.AudioSessionIdGenerate);
 		_audio.Play();
 	}
 

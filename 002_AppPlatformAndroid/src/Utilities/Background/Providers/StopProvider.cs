@@ -93,7 +93,7 @@ internal sealed class StopProvider : IStopProvider
                                                               .SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop)
                                                               .PutExtra("event", "message");
 
-        var notification = new global::Android.App.Notification.Builder(context, "355c0a83-8b77-40c1-b47c-e114681ed436")
+        var notification = new global::Android.App.Notification.Builder(context, Constants.ChannelMessageId)
                           .SetAutoCancel(true)
                           .SetContentIntent(PendingIntent.GetActivity(context, id, intent, PendingIntentFlags.Immutable))
                           .SetContentText(Language.Get("SessionExpiredNotification"))

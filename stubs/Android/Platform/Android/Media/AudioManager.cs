@@ -6,6 +6,8 @@ namespace Android.Media;
 
 public sealed class AudioManager : Java.Lang.Object
 {
+    public const int AudioSessionIdGenerate = 0;
+
     internal static readonly AudioManager Instance = new();
     private static readonly Dictionary<Stream, int> MaxVolumes = new() { [Stream.VoiceCall] = 5, [Stream.Alarm] = 7 };
     private readonly Dictionary<Stream, int> _volumes = new() { [Stream.VoiceCall] = 4, [Stream.Alarm] = 6 };

@@ -22,7 +22,7 @@ internal abstract class BackgroundComponent : Service
                                                            .SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop)
                                                            .PutExtra("event", "backgroundService");
 
-        var notification = new Notification.Builder(this, "c25d0fae-f0a4-4d32-92d2-a789bff7efd5")
+        var notification = new Notification.Builder(this, Constants.ChannelSystemId)
                           .SetCategory(Notification.CategoryService)
                           .SetContentIntent(PendingIntent.GetActivity(this, foregroundId, intent, PendingIntentFlags.Immutable))
                           .SetContentText(Language.Get("ForegroundNotification"))
