@@ -35,9 +35,9 @@ public sealed class BiometricsProvider(
         // Requires a current activity; the prompt cannot be shown without one.
         var activity = _instanceProvider.Get<Activity>() ?? throw new Java.Lang.Exception();
         var manager = BiometricManager.From(activity);
-        if (manager.CanAuthenticate((int)(BiometricManager.Authenticators.BiometricWeak | BiometricManager.Authenticators.DeviceCredential)) != BiometricManager.BiometricSuccess)
+        if (manager.CanAuthenticate(BiometricManager.Authenticators.BiometricWeak | BiometricManager.Authenticators.DeviceCredential) != BiometricManager.BiometricSuccess)
             return Task.FromResult(BiometricsStatus.Unsupported);
-        return manager.CanAuthenticate((int)(BiometricManager.Authenticators.BiometricWeak)) != BiometricManager.BiometricSuccess
+        return manager.CanAuthenticate(BiometricManager.Authenticators.BiometricWeak) != BiometricManager.BiometricSuccess
             ? RequestDeviceCredentials(activity)
             : RequestBiometrics(activity);
     }
@@ -71,9 +71,9 @@ public sealed class BiometricsProvider(
             .SetTitle(Language.Get("Authentication"))
             .SetDescription(Language.Get("DeviceCredentialsDescription"))
             // Below API 30 the device credential is a supported choice only together with biometrics.
-            .SetAllowedAuthenticators((int)(OperatingSystem.IsAndroidVersionAtLeast(30)
+            .SetAllowedAuthenticators(OperatingSystem.IsAndroidVersionAtLeast(30)
                 ? BiometricManager.Authenticators.DeviceCredential
-                : BiometricManager.Authenticators.BiometricWeak | BiometricManager.Authenticators.DeviceCredential))
+                : BiometricManager.Authenticators.BiometricWeak | BiometricManager.Authenticators.DeviceCredential)
             .Build();
         activity.RunOnUiThread(() => prompt.Authenticate(promptInfo));
         return tcs.Task;

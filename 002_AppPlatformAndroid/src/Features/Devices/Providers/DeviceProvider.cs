@@ -36,7 +36,7 @@ internal sealed class DeviceProvider(
         // callers get null.
         if (_instanceProvider.Get<global::Android.Content.Context>() is null)
             return null;
-        var model = new PushDeviceViewModel
+        return new PushDeviceViewModel
         {
             Android = new()
             {
@@ -50,7 +50,6 @@ internal sealed class DeviceProvider(
             Model = Build.Model,
             RegistrationId = await GetTokenAsync().ConfigureAwait(false)
         };
-        return model;
     }
 
     public string GetManufacturer() => Build.Manufacturer ?? string.Empty;

@@ -69,7 +69,7 @@ internal sealed class LocationSystemHealthCheck(InstanceProvider instanceProvide
         {
             await LocationServices.GetSettingsClient(context).CheckLocationSettingsAsync(builder.Build());
         }
-        catch (ResolvableApiException exception) when (exception.StatusCode == (int)CommonStatusCodes.ResolutionRequired)
+        catch (ResolvableApiException exception) when (exception.StatusCode == CommonStatusCodes.ResolutionRequired)
         {
             var activity = instanceProvider.Get<Activity>();
             // Without a registered activity no dialog appears, but false is still returned.

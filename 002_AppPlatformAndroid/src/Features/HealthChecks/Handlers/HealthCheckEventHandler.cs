@@ -32,8 +32,7 @@ internal sealed class HealthCheckEventHandler(InstanceProvider instanceProvider)
         // request.Src is a path inside the app's assets.
         await using var stream = assets.Open(request.Src);
 
-        var reader = new StreamReader(stream);
-        using var _ = reader;
+        using var reader = new StreamReader(stream);
 
         return await reader.ReadToEndAsync();
     }

@@ -16,8 +16,7 @@ internal sealed class LogAdapter(LoggerProvider loggerProvider) : ILogReceiver
 	public void LogError(string source, string message)
 	{
 		// Waiting blocks the audio client's thread until the log entry is written.
-		var task = loggerProvider.For(source).ErrorAsync(new Exception(message));
-		task.Wait();
+		loggerProvider.For(source).ErrorAsync(new Exception(message)).Wait();
 	}
 
 	/// <summary>
@@ -28,7 +27,6 @@ internal sealed class LogAdapter(LoggerProvider loggerProvider) : ILogReceiver
 	public void LogTrace(string source, string message)
 	{
 		// Trace messages go to the debug level and also block until written.
-		var task = loggerProvider.For(source).DebugAsync(message);
-		task.Wait();
+		loggerProvider.For(source).DebugAsync(message).Wait();
 	}
 }

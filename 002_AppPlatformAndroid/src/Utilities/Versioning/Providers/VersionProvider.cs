@@ -15,8 +15,8 @@ internal sealed class VersionProvider : IVersionProvider
     
     public string GetOsVersion()
     {
-        string patchName = global::Android.OS.Build.VERSION.Release ?? throw new Exception("Android OS version is null");
-        return $"Android {patchName}";
+        string release = global::Android.OS.Build.VERSION.Release ?? throw new Exception("Android OS version is null");
+        return $"Android {release}";
     }
     
     /// <summary>
@@ -37,8 +37,7 @@ internal sealed class VersionProvider : IVersionProvider
                 : packageManager.GetPackageInfo(packageName, 0);
 
             // Extract version information
-            string version = packageInfo?.VersionName ?? throw new Exception("PackageInfo.VersionName is null");
-            return version;
+            return packageInfo?.VersionName ?? throw new Exception("PackageInfo.VersionName is null");
         }
         catch
         {
@@ -48,7 +47,6 @@ internal sealed class VersionProvider : IVersionProvider
     
     public string GetProductName()
     {
-        string product = global::Android.OS.Build.Model ?? throw new Exception("Product name is null");
-        return product;
+        return global::Android.OS.Build.Model ?? throw new Exception("Product name is null");
     }
 }
