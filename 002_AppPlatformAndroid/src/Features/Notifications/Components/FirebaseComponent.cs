@@ -95,7 +95,7 @@ internal sealed class FirebaseComponent : FirebaseMessagingService
             // Milliseconds wrapped into the int range serve as both the notification id and the
             // pending intent request code. Two messages in the same millisecond share an id, and
             // the later one replaces the earlier.
-            var tag = (int)((DateTimeOffset.Now.ToUnixTimeMilliseconds() % 2147483647));
+            var notificationId = (int)(DateTimeOffset.Now.ToUnixTimeMilliseconds() % int.MaxValue);
 
             // Token messages are passed to the base class and raise no notification.
             if (message.Data.ContainsKey("token"))
@@ -118,12 +118,12 @@ internal sealed class FirebaseComponent : FirebaseMessagingService
 
                 var notification = new Notification.Builder(this, AlertChannelId)
                     .SetAutoCancel(true)
-                    .SetContentIntent(PendingIntent.GetActivity(this, tag, intent, PendingIntentFlags.Immutable)!)
+                    .SetContentIntent(PendingIntent.GetActivity(this, notificationId, intent, PendingIntentFlags.Immutable)!)
                     .SetContentText(message.Data["message"])
                     .SetSmallIcon(Resource.Drawable.ic_notification)
                     .Build();
 
-                NotificationManager.FromContext(this)?.Notify(tag, notification);
+                NotificationManager.FromContext(this)?.Notify(notificationId, notification);
             }
             else if (!string.IsNullOrEmpty(message.GetNotification()?.Body))
             {
@@ -134,12 +134,12 @@ internal sealed class FirebaseComponent : FirebaseMessagingService
 
                 var notification = new Notification.Builder(this, MessageChannelId)
                     .SetAutoCancel(true)
-                    .SetContentIntent(PendingIntent.GetActivity(this, tag, intent, PendingIntentFlags.Immutable)!)
+                    .SetContentIntent(PendingIntent.GetActivity(this, notificationId, intent, PendingIntentFlags.Immutable)!)
                     .SetContentText(message.GetNotification()!.Body)
                     .SetSmallIcon(Resource.Drawable.ic_notification)
                     .Build();
 
-                NotificationManager.FromContext(this)?.Notify(tag, notification);
+                NotificationManager.FromContext(this)?.Notify(notificationId, notification);
             }
         });
     }

@@ -57,9 +57,9 @@ internal sealed class EventAdapter(EventService eventService) : IEventReceiver
 			}
 
 			// Only the packet types listed here are forwarded; any other packet is dropped.
-			case ClientDisconnect clientDisconect:
+			case ClientDisconnect clientDisconnect:
 			{
-				var value = new ClientDisconnectJson(clientDisconect).ToJsonNode();
+				var value = new ClientDisconnectJson(clientDisconnect).ToJsonNode();
 				eventService.Send(new WebViewEvent
 				{
 					Name = "pushToTalk.onClientDisconnect",

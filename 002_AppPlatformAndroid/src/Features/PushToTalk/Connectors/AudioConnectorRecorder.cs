@@ -19,7 +19,7 @@ internal sealed class AudioConnectorRecorder : IDisposable, IProcessorAsync
 	/// Decimation factor: capture at 48 kHz keeping every 6th byte gives 8 kHz, matching the 8 kHz
 	/// playback format.
 	/// </summary>
-	private const int SampleRate = 6;
+	private const int DecimationFactor = 6;
 
 	/// <summary>
 	/// Буфер для хранения аудиоданных.
@@ -170,17 +170,17 @@ internal sealed class AudioConnectorRecorder : IDisposable, IProcessorAsync
 			{
 				// Each pass needs 128 × 6 = 768 buffered bytes to produce one 128-byte output
 				// chunk.
-				while (_buffer.Length >= chunk.Length * SampleRate)
+				while (_buffer.Length >= chunk.Length * DecimationFactor)
 				{
-					var chunk2 = new byte[chunk.Length];
-					var bytes = _buffer.Read(chunk.Length * SampleRate);
+					var output = new byte[chunk.Length];
+					var bytes = _buffer.Read(chunk.Length * DecimationFactor);
 
 					// Byte i of the output is byte 6·i of the input, for example bytes 0, 6, 12…
 					// down to 762.
-					for (var i = 0; i < chunk.Length; i++) chunk2[i] = bytes[i * SampleRate];
+					for (var i = 0; i < chunk.Length; i++) output[i] = bytes[i * DecimationFactor];
 
 					// Until a server connection exists, the client is null and chunks are dropped.
-					Client?.Send(chunk2);
+					Client?.Send(output);
 				}
 
 				// A 16 ms pause keeps the loop from spinning while the buffer fills.

@@ -92,11 +92,11 @@ internal sealed class ServerConnector : IDisposable, IEventReceiver, IProcessorA
 				// The first attempt is immediate; after a disconnect each retry waits 500 ms.
 				await Task.Delay(_isDisconnected ? 500 : 0, _cts.Token).ConfigureAwait(false);
 				using var socket = new ClientWebSocket();
-				using var socketTcs = CancellationTokenSource.CreateLinkedTokenSource(_cts.Token);
+				using var connectCts = CancellationTokenSource.CreateLinkedTokenSource(_cts.Token);
 				// A connect attempt that takes longer than 2.5 seconds is cancelled and reported
 				// as a disconnect.
-				socketTcs.CancelAfter(2500);
-				await socket.ConnectAsync(_uri, socketTcs.Token).ConfigureAwait(false);
+				connectCts.CancelAfter(2500);
+				await socket.ConnectAsync(_uri, connectCts.Token).ConfigureAwait(false);
 				_isDisconnected = false;
 				using var client = new AudioClient(_audioReceiver, this, _logAdapter, socket);
 

@@ -34,10 +34,10 @@ internal sealed class MetricsComponent : BackgroundComponent
 
     public MetricsComponent()
     {
-        // Ticks every 10 minutes, with 10 seconds as the second timing value passed to the ticker.
+        // Ticks every 10 minutes, the first time 10 seconds after the start.
         _ticker = new AsyncTicker(OnTickAsync, TimeSpan.FromMinutes(10), TimeSpan.FromSeconds(10));
-        var loggerProvider = Dependency.Resolve<LoggerProvider>().For(nameof(MetricsComponent));
-        _workerChannel = new WorkerChannel(loggerProvider);
+        var logger = Dependency.Resolve<LoggerProvider>().For(nameof(MetricsComponent));
+        _workerChannel = new WorkerChannel(logger);
     }
 
     private async Task CheckSelfAsync()

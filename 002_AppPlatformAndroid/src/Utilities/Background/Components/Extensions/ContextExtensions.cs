@@ -33,7 +33,7 @@ internal static class ContextExtensions
         var isEnabled = Dependency.Resolve<BackgroundService>().IsEnabled;
         // Passing forceCheck skips the membership lookup; this is used right after a token is set.
         var isMember = forceCheck || await Dependency.Resolve<TokenService>().IsMemberAsync().ConfigureAwait(false);
-        var loggerProvider = Dependency.Resolve<Core.Features.Logging.Providers.LoggerProvider>().For("ContextExtensions");
+        var logger = Dependency.Resolve<Core.Features.Logging.Providers.LoggerProvider>().For("ContextExtensions");
 
         if (isEnabled && isMember)
         {
@@ -41,12 +41,12 @@ internal static class ContextExtensions
             // either way.
             if (hasNotificationPermissions && hasLocationPermissions)
             {
-                await loggerProvider.InfoAsync($"Start {nameof(GeofenceComponent)} for {source}").ConfigureAwait(false);
+                await logger.InfoAsync($"Start {nameof(GeofenceComponent)} for {source}").ConfigureAwait(false);
                 context.StartForegroundService(new Intent(context, typeof(GeofenceComponent)));
             }
             else if (hasNotificationPermissions)
             {
-                await loggerProvider.InfoAsync($"Start {nameof(MetricsComponent)} for {source}").ConfigureAwait(false);
+                await logger.InfoAsync($"Start {nameof(MetricsComponent)} for {source}").ConfigureAwait(false);
                 context.StartForegroundService(new Intent(context, typeof(MetricsComponent)));
             }
         }
