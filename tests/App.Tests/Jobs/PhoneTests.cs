@@ -199,6 +199,9 @@ public sealed class PhoneTests
         var from = device.Lines.Count;
         await SignInAsync(device, url, DeviceSession.Token(1, 11));
         await device.WaitAsync("^service: GeofenceComponent foreground", from);
+        // The start command's own check runs on the worker channel after the foreground line and
+        // prints nothing; a pause well inside the tick's first 10 s lets it pass before the revoke.
+        await Task.Delay(TimeSpan.FromSeconds(2));
         device.Send("revoke android.permission.ACCESS_FINE_LOCATION");
         Assert.Empty(memory.Devices);
 
