@@ -117,13 +117,11 @@ public sealed class SensorTests
         var id = 10;
         foreach (var (answers, prompts, result) in cases)
         {
-            Post(device, ++id, "biometrics.requestAsync");
-            Assert.Equal(result.ToString(), await AnswerPromptsAsync(device, id, answers, prompts));
+            Assert.Equal(result.ToString(), await AnswerPromptsAsync(device, ++id, answers, prompts));
         }
 
         device.Send("set biometrics off");
-        Post(device, ++id, "biometrics.requestAsync");
-        Assert.Equal("2", await AnswerPromptsAsync(device, id, ["pass"], [credential]));
+        Assert.Equal("2", await AnswerPromptsAsync(device, ++id, ["pass"], [credential]));
         device.Send("set screenlock off");
         var mark = device.Lines.Count;
         Assert.Equal(1, (int)(await device.RequestAsync("biometrics.requestAsync"))!);
@@ -183,10 +181,15 @@ public sealed class SensorTests
         Assert.True(shows is null ? shown.Count == 0 : shown.Count == 1 && System.Text.RegularExpressions.Regex.IsMatch(shown[0], shows), $"type {type}: {string.Join(" | ", shown)}");
     }
 
-    /// <summary>Waits for each prompt and gives it its answer; no other prompt shows. Returns the request's answer.</summary>
+    /// <summary>
+    /// Requests biometrics, waits for each prompt and gives it its answer; no other prompt shows.
+    /// Returns the request's answer. The lines are counted before the request, as the first prompt
+    /// may show at once.
+    /// </summary>
     private static async Task<string> AnswerPromptsAsync(DeviceSession device, int id, string[] answers, string[] prompts)
     {
         var start = device.Lines.Count;
+        Post(device, id, "biometrics.requestAsync");
         var from = start;
         foreach (var (answer, prompt) in answers.Zip(prompts))
         {
